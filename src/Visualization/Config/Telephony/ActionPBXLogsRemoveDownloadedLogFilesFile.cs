@@ -1,0 +1,61 @@
+using System;
+using System.IO;
+using CALBEREL.Atlas.Config.Base;
+using CALBEREL.Atlas.Security;
+using CALBEREL.Atlas.Visualization;
+
+namespace CALBEREL.Atlas.Visualization.Config.Telephony
+{
+  [ATVisualActionType(ActionType = ATVisualActionTypes.Delete,
+       ActionAuthorizationLevel = ATVisualActionAuthorizationLevels.client)]
+  [ATVisualActionLogging(LoggingEnabled = false)]
+  internal class ActionPBXLogsRemoveDownloadedLogFilesFile : ATVisualAction
+  {
+    internal ActionPBXLogsRemoveDownloadedLogFilesFile() { }
+
+    public override string ActionID
+    {
+      get { return "PBX.ActionIdLogsRemoveDownloadedLogFilesFile"; }
+    }
+
+    public override string DisplayName
+    {
+      get { return string.Empty; }
+    }
+
+
+    public override IATVisualActionResult Execute(string a_containerID, string a_objectID,
+                                                  IATVisualParamObject a_param)
+    {
+      try
+      {        
+        if (a_param is ATVisualParamString file && File.Exists(file.Value))
+        {
+          File.Delete(file.Value);
+        }
+      }
+      catch (ATSecurityException secEx)
+      {
+        return new ATVisualActionResultError(new ATVisualParamObjectError(secEx.GetExceptionMessage()));
+      }
+      catch (Exception ex)
+      {
+        return new ATVisualActionResultError(new ATVisualParamObjectError(ex.Message));
+      }
+
+      return new ATVisualActionResultOk();
+    }
+
+    public override ATVisualActionInfo GetActionInfo(string a_objectID, string a_objectType, object a_objectInfo)
+    {
+      var info = new ATVisualActionInfo(ActionID, DisplayName);
+      info.AddProperty("Hidden", true);
+      return info;
+    }
+
+    public override IATVisualParamObject GetParameter(string a_containerID, string a_objectID)
+    {
+      return null;
+    }
+  }
+}
