@@ -1,6 +1,5 @@
 namespace CALBEREL.Atlas.Config.Telephony.Visualisation
 {
-    using XpTel3Net;
     using CALBEREL.Atlas;
     using CALBEREL.Atlas.ExtensionMethods.Data;
     using CALBEREL.Atlas.Visualization;

@@ -2,7 +2,6 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 using CALBEREL.Atlas.Config.Base;
-using CALBEREL.Atlas.Diagnostic;
 using CALBEREL.Atlas.Visualization;
 using CALBEREL.Atlas.Visualization.Config.Telephony;
 

@@ -2,7 +2,6 @@ using System;
 using System.IO;
 using System.Linq;
 using CALBEREL.Atlas.Config.Base;
-using CALBEREL.Atlas.Diagnostic;
 using CALBEREL.Atlas.Security;
 using CALBEREL.Atlas.Visualization;
 

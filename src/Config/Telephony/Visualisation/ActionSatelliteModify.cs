@@ -1,6 +1,5 @@
 using System.Threading.Tasks;
 using CALBEREL.Atlas.Config.Base;
-using CALBEREL.Atlas.Diagnostic;
 using CALBEREL.Atlas.Satellite;
 using CALBEREL.Atlas.Security;
 using CALBEREL.Atlas.Visualization;
@@ -61,7 +60,7 @@ namespace CALBEREL.Atlas.Config.Telephony.Visualisation
         {
             var info = new ATVisualActionInfo(ActionID, DisplayName);
             info.AddProperty("DefaultAction", true);
-            info.AddProperty("DisplayStyle", ATVisualServices.EnDisplayStyle.popup);
+            info.AddProperty("DisplayStyle", Visualization.ATVisualServices.EnDisplayStyle.popup);
 
             return info;
         }

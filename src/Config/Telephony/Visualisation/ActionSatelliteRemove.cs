@@ -1,7 +1,6 @@
 using System;
 using System.Linq;
 using CALBEREL.Atlas.Config.Base;
-using CALBEREL.Atlas.Diagnostic;
 using CALBEREL.Atlas.Security;
 using CALBEREL.Atlas.Telephony.Config;
 using CALBEREL.Atlas.Visualization;

@@ -1,5 +1,4 @@
 using CALBEREL.Atlas.Config.Base;
-using CALBEREL.Atlas.Diagnostic;
 using CALBEREL.Atlas.Visualization;
 
 namespace CALBEREL.Atlas.Config.Telephony.Visualisation

@@ -1,6 +1,5 @@
 using System;
 using CALBEREL.Atlas.Config.Base;
-using CALBEREL.Atlas.Diagnostic;
 using CALBEREL.Atlas.Security;
 using CALBEREL.Atlas.Visualization;
 

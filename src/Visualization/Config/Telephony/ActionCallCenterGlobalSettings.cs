@@ -87,7 +87,7 @@ namespace CALBEREL.Atlas.Visualization.Config.Telephony
                     if (a_param == null)
                     {
                         // Reached only for a null parameter.
-                        return new ATVisualActionResultError(new ATVisualParamObjectError($"Programmierfehler: Für die Aktion {nameof(ActionGetVarConfig)} ist nur Parameter vom Type {nameof(CFGCallCenterGlobalSettings)} zulässig!"));
+                        return new ATVisualActionResultError(new ATVisualParamObjectError($"Programmierfehler: Für die Aktion {nameof(ActionCallCenterGlobalSettings)} ist nur Parameter vom Type {nameof(CFGCallCenterGlobalSettings)} zulässig!"));
                     }
                 }
             }

@@ -6,7 +6,7 @@ using CALBEREL.Atlas.Telephony.Config;
 using CALBEREL.Atlas.Visualization;
 
 using CALBEREL.Atlas.Visualization.ATVisualServices;
-using CALBEREL.Atlas.Config.LogConfig;
+using LogConfig = CALBEREL.Atlas.Config.LogConfig;
 
 namespace CALBEREL.Atlas.Visualization.Config.Telephony
 {
@@ -16,7 +16,7 @@ namespace CALBEREL.Atlas.Visualization.Config.Telephony
     /// </summary>
     [ATVisualActionType(
         ActionType=ATVisualActionTypes.Delete,
-        ActionAuthorizationLevel=ATVisualServices.ATVisualActionAuthorizationLevels.UserAction)]
+        ActionAuthorizationLevel=ATVisualActionAuthorizationLevels.UserAction)]
     
     class ActionLineDelete : ATVisualAction
     {

@@ -3,7 +3,7 @@ using System.Collections;
 
 using CALBEREL.Atlas;
 using CALBEREL.Atlas.Config.Base;
-using CALBEREL.Atlas.Config.LogConfig;
+using LogConfig = CALBEREL.Atlas.Config.LogConfig;
 using CALBEREL.Atlas.Telephony.Config;
 using CALBEREL.Atlas.Visualization;
 using CALBEREL.Atlas.Visualization.ATVisualServices;

@@ -6,7 +6,7 @@ using CALBEREL.Atlas;
 using CALBEREL.Atlas.Telephony.Config;
 using CALBEREL.Atlas.Visualization;
 using CALBEREL.Atlas.Visualization.ATVisualServices;
-using CALBEREL.Atlas.Config.LogConfig;
+using LogConfig = CALBEREL.Atlas.Config.LogConfig;
 using CALBEREL.Atlas.Config.Base;
 
 namespace CALBEREL.Atlas.Visualization.Config.Telephony

@@ -1,13 +1,9 @@
 using Satellite = CALBEREL.Atlas.Satellite;
 using MyConfig = CALBEREL.Atlas.Config;
 using CALBEREL.Atlas.Security;
-using CALBEREL.Atlas.Services;
-using CALBEREL.Atlas.Telephony.Services;
 using CALBEREL.Atlas.Visualization;
-using CALBEREL.Atlas.Executables;
 using CALBEREL.Atlas.Directory;
 using CALBEREL.Atlas.Telephony.Config;
-using CALBEREL.Atlas.Templates.V1;
 using CALBEREL.Atlas.Config.Base;
 using CALBEREL.Atlas.Config;
 using CALBEREL.Atlas.Config.Telephony;

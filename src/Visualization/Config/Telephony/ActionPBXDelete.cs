@@ -5,7 +5,6 @@ using CALBEREL.Atlas.Visualization;
 using CALBEREL.Atlas.Config.Base;
 using CALBEREL.Atlas.Config;
 using CALBEREL.Atlas.Security;
-using CALBEREL.Atlas.Audit;
 
 
 namespace CALBEREL.Atlas.Visualization.Config.Telephony

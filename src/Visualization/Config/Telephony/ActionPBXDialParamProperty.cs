@@ -3,7 +3,6 @@ using CALBEREL.Atlas.Security;
 using CALBEREL.Atlas.Visualization;
 using CALBEREL.Atlas.Config.Base;
 using CALBEREL.Atlas.Telephony.Config;
-using XpTel3Net;
 
 namespace CALBEREL.Atlas.Visualization.Config.Telephony
 {

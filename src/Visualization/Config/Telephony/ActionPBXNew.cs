@@ -8,7 +8,6 @@ using CALBEREL.Atlas.Config.Telephony.Visualisation;
 using CALBEREL.Atlas.Security;
 using CALBEREL.Atlas.Telephony.Config;
 using CALBEREL.Atlas.Visualization;
-using CALBEREL.Atlas.ComponentTracer;
 
 namespace CALBEREL.Atlas.Visualization.Config.Telephony
 {

@@ -13,7 +13,6 @@ using CALBEREL.Atlas.Config.Telephony.Visualisation;
 using CALBEREL.Atlas.Config.Base.Helpers;
 using System.Threading;
 using CALBEREL.Atlas.Satellite.StateMachine;
-using System.Data.SqlClient;
 
 namespace CALBEREL.Atlas.Visualization.Config.Telephony
 {

@@ -4,7 +4,6 @@ using CALBEREL.Atlas.Config;
 using CALBEREL.Atlas.Config.Base;
 using CALBEREL.Atlas.StunTurn;
 using CALBEREL.Atlas.Telephony.Config;
-using CALBEREL.Atlas.Visualization.Config.Telephony.General.Details;
 
 namespace CALBEREL.Atlas.Visualization.Config.Telephony
 {

@@ -1,0 +1,1 @@
+namespace CALBEREL.Atlas.Tests { public class Placeholder { [Xunit.Fact] public void Builds() { } } }
