@@ -1,7 +1,6 @@
 using System;
 using CALBEREL.Atlas.Satellite;
 using CALBEREL.Atlas.Visualization;
-using CALBEREL.Atlas.Config.Satellite;
 using CALBEREL.Atlas.Visualization.Config.Telephony;
 using CALBEREL.Atlas.Security;
 using CALBEREL.Atlas.Config.Base;

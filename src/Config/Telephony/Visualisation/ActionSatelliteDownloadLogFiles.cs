@@ -6,8 +6,6 @@ using System.IO;
 using CALBEREL.Atlas.Satellite;
 using CALBEREL.Atlas.Visualization;
 using CALBEREL.Atlas.Connection.DataTransfer;
-using CALBEREL.Atlas.Config.Satellite;
-using CALBEREL.Atlas.ExtensionMethods.ATAssembly;
 using CALBEREL.Atlas.Visualization.Config.Telephony;
 using CALBEREL.Atlas.Security;
 

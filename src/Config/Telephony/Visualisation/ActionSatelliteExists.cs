@@ -1,6 +1,5 @@
 using CALBEREL.Atlas.Satellite;
 using CALBEREL.Atlas.Visualization;
-using CALBEREL.Atlas.Config.Satellite;
 using CALBEREL.Atlas.Security;
 using CALBEREL.Atlas.Config.Base;
 

@@ -3,7 +3,6 @@ using CALBEREL.Atlas.Satellite;
 using CALBEREL.Atlas.Telephony.Config;
 using CALBEREL.Atlas.Telephony.Config.ATTConfigPBX;
 using CALBEREL.Atlas.Visualization;
-using CALBEREL.Atlas.Config.Satellite;
 using CALBEREL.Atlas.Security;
 using CALBEREL.Atlas.Config.Base;
 

@@ -3,11 +3,8 @@ using System.Security.Cryptography;
 using CALBEREL.Atlas.Telephony.Config;
 using CALBEREL.Atlas.Visualization;
 using CALBEREL.Atlas.Config.Base;
-using CALBEREL.Atlas.ATDatabase;
-using CALBEREL.Atlas.ATPortationManagement;
 using CALBEREL.Atlas.Config;
 using CALBEREL.Atlas.Security;
-using CALBEREL.Atlas.UDM;
 
 namespace CALBEREL.Atlas.Visualization.Config.Telephony
 {

@@ -11,7 +11,6 @@ using SMC = CALBEREL.Atlas.Satellite.StateMachine;
 using Config = CALBEREL.Atlas.Config;
 using System.IO.Compression;
 using System.Text.RegularExpressions;
-using CALBEREL.Atlas.Contact;
 
 namespace CALBEREL.Atlas.Visualization.Config.Telephony
 {

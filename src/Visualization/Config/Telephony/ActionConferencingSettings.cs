@@ -2,7 +2,6 @@ using System;
 using System.Data;
 using CALBEREL.Atlas;
 using CALBEREL.Atlas.ExtensionMethods.Data;
-using CALBEREL.Atlas.ExtensionMethods.String;
 using CALBEREL.Atlas.Config.Base;
 using CALBEREL.Atlas.Visualization;
 using CALBEREL.Atlas.Security;

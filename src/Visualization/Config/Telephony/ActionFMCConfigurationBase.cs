@@ -6,7 +6,6 @@ using System.Linq;
 using CALBEREL.Atlas;
 using CALBEREL.Atlas.Config;
 using CALBEREL.Atlas.Config.Base;
-using CALBEREL.Atlas.Database;
 using CALBEREL.Atlas.User;
 using CALBEREL.Atlas.Visualization;
 using CALBEREL.Atlas.Security;

@@ -1,6 +1,5 @@
 using CALBEREL.Atlas;
 using CALBEREL.Atlas.Config;
-using CALBEREL.Atlas.Database;
 using CALBEREL.Atlas.User;
 using CALBEREL.Atlas.Visualization;
 using CALBEREL.Atlas.Security;

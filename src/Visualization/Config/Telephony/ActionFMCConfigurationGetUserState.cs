@@ -1,5 +1,4 @@
 using CALBEREL.Atlas;
-using CALBEREL.Atlas.Database;
 using CALBEREL.Atlas.User;
 using CALBEREL.Atlas.Visualization;
 using CALBEREL.Atlas.Config;

@@ -4,7 +4,6 @@ using CALBEREL.Atlas;
 using CALBEREL.Atlas.Visualization;
 using CALBEREL.Atlas.Config;
 using CALBEREL.Atlas.Config.Base;
-using CALBEREL.Atlas.Database;
 
 
 namespace CALBEREL.Atlas.Visualization.Config.Telephony

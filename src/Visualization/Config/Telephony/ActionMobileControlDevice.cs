@@ -1,4 +1,3 @@
-using CALBEREL.Atlas.ATEvents;
 using CALBEREL.Atlas.Security;
 using CALBEREL.Atlas.Telephony.Config.MXP;
 using CALBEREL.Atlas.User;

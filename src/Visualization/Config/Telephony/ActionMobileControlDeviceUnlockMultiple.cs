@@ -3,7 +3,6 @@ using System;
 using CALBEREL.Atlas;
 using CALBEREL.Atlas.Config;
 using CALBEREL.Atlas.Config.Base;
-using CALBEREL.Atlas.Database;
 using CALBEREL.Atlas.Security;
 using CALBEREL.Atlas.Visualization;
 using CALBEREL.Atlas.Telephony.Config;

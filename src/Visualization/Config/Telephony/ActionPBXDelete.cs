@@ -1,5 +1,4 @@
 using System;
-using CALBEREL.Atlas.ATObjectManagement;
 using CALBEREL.Atlas.Telephony.Config;
 using CALBEREL.Atlas.Visualization;
 using CALBEREL.Atlas.Config.Base;

@@ -1,11 +1,8 @@
 using System;
-using CALBEREL.Atlas.ATObjectManagement;
 using CALBEREL.Atlas.Config.Base;
 using CALBEREL.Atlas.Telephony.Config;
 using CALBEREL.Atlas.Visualization;
 using CALBEREL.Atlas.Security;
-using CALBEREL.Atlas.ATDatabase;
-using CALBEREL.Atlas.ATPortationManagement;
 using CALBEREL.Atlas.Config;
 
 namespace CALBEREL.Atlas.Visualization.Config.Telephony

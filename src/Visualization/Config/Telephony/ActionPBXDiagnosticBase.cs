@@ -1,13 +1,10 @@
 using System;
-using CALBEREL.Atlas.ATObjectManagement;
 using CALBEREL.Atlas.Config.Base;
 using CALBEREL.Atlas.Telephony.Config;
 using CALBEREL.Atlas.Visualization;
 using System.Collections;
 using System.Security.Cryptography;
-using CALBEREL.Atlas.ATDatabase;
 using CALBEREL.Atlas;
-using CALBEREL.Atlas.ATPortationManagement;
 using CALBEREL.Atlas.Security;
 using CALBEREL.Atlas.User;
 using CALBEREL.Atlas.Config;

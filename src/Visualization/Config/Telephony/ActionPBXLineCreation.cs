@@ -7,7 +7,6 @@ using CALBEREL.Atlas.Config.Telephony.Visualisation;
 using CALBEREL.Atlas.Security;
 using CALBEREL.Atlas.Telephony.Config;
 using CALBEREL.Atlas.Visualization;
-using CALBEREL.Atlas.Config.Info;
 
 namespace CALBEREL.Atlas.Visualization.Config.Telephony
 {

@@ -13,7 +13,6 @@ using System.Data;
 using CALBEREL.Atlas.Telephony.Config.MXP;
 using CALBEREL.Atlas.Security;
 using CALBEREL.Atlas.ExtensionMethods.Data;
-using CALBEREL.Atlas.Helper;
 using CALBEREL.Atlas.Log;
 using CALBEREL.Atlas.DirectoryConnector;
 

@@ -1,12 +1,9 @@
 using System;
 using System.Collections;
 using System.Security.Cryptography;
-using CALBEREL.Atlas.ATObjectManagement;
 using CALBEREL.Atlas.Telephony.Config;
 using CALBEREL.Atlas.Visualization;
 using CALBEREL.Atlas.Config.Base;
-using CALBEREL.Atlas.ATDatabase;
-using CALBEREL.Atlas.ATPortationManagement;
 using CALBEREL.Atlas.Config;
 using CALBEREL.Atlas.Security;
 

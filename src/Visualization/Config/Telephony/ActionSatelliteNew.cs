@@ -10,7 +10,6 @@ using MyConfigBase = CALBEREL.Atlas.Config.Base;
 using CALBEREL.Atlas.Visualization;
 using CALBEREL.Atlas.Config.Telephony;
 using CALBEREL.Atlas.Config.Telephony.Visualisation;
-using CALBEREL.Atlas.Config.Base.Helpers;
 using System.Threading;
 using CALBEREL.Atlas.Satellite.StateMachine;
 

@@ -5,8 +5,6 @@ using System.Linq;
 using CALBEREL.Atlas.User;
 using CALBEREL.Atlas.Visualization;
 using CALBEREL.Atlas.Config.Base;
-using CALBEREL.Atlas.ATDatabase;
-using CALBEREL.Atlas.ATPortationManagement;
 using CALBEREL.Atlas.Config;
 using CALBEREL.Atlas.Security;
 

@@ -8,10 +8,8 @@ using CALBEREL.Atlas.Config;
 using CALBEREL.Atlas.Loader;
 using CALBEREL.Atlas.Telephony;
 using CALBEREL.Atlas.Telephony.Config;
-using CALBEREL.Atlas.Telephony.Config.DataModel;
 using CALBEREL.Atlas.Visualization;
 using CALBEREL.Atlas.Visualization.Config;
-using CALBEREL.Atlas.Visualization.Config.Server;
 using CALBEREL.Atlas.Visualization.Config.User;
 
 namespace CALBEREL.Atlas.Visualization.Config.Telephony

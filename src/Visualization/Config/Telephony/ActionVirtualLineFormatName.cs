@@ -7,7 +7,6 @@ using CALBEREL.Atlas.User;
 using CALBEREL.Atlas.Visualization;
 using CALBEREL.Atlas.Loader;
 using CALBEREL.Atlas.Visualization.Config.User;
-using CALBEREL.Atlas.Visualization.Config.Server;
 using System;
 using System.Collections.Specialized;
 

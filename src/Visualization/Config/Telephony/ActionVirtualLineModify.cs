@@ -4,7 +4,6 @@ using CALBEREL.Atlas.Security;
 using CALBEREL.Atlas.Telephony.Config;
 using CALBEREL.Atlas.User;
 using CALBEREL.Atlas.Visualization;
-using CALBEREL.Atlas.Visualization.Config.Server;
 using System;
 using System.Collections;
 using System.Linq;

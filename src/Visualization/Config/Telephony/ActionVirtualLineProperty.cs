@@ -2,7 +2,6 @@ using CALBEREL.Atlas.Config.Base;
 using CALBEREL.Atlas.Telephony;
 using CALBEREL.Atlas.Telephony.Config;
 using CALBEREL.Atlas.Visualization;
-using CALBEREL.Atlas.Visualization.Config.Server;
 using System;
 using System.Collections;
 

@@ -1,5 +1,4 @@
 using CALBEREL.Atlas.Net;
-using CALBEREL.Atlas.Resource;
 using CALBEREL.Atlas.Satellite;
 using CALBEREL.Atlas.TeamDesk;
 using CALBEREL.Atlas.Telephony.Config;

@@ -1,0 +1,181 @@
+using System;
+using System.Collections;
+using System.Collections.Generic;
+using System.Linq;
+
+using CALBEREL.Atlas.Telephony.Config.Queue;
+
+namespace CALBEREL.Atlas.Telephony.Config
+{
+    /// <summary>
+    /// Dial params in the process-wide store.
+    /// </summary>
+    public class ATTDialParamManager : IATTDialParamManager
+    {
+        private readonly ATTConfigStore m_store;
+
+        internal ATTDialParamManager(ATTConfigStore a_store)
+        {
+            m_store = a_store;
+        }
+
+        /// <summary>
+        /// Copies of the selected dial params, sorted by name: all for an empty argument, the one
+        /// dial param for a Guid.
+        /// </summary>
+        public ArrayList Query(ATTDialParamQueryParam a_param, string a_value)
+        {
+            string l_value = (a_value ?? string.Empty).Trim();
+            lock (m_store.m_sync)
+            {
+                IEnumerable<ATTDialParamObjectSerial> l_dialParams = m_store.m_dialParams.Values;
+                if (l_value.Length > 0)
+                {
+                    if (!ATGuid.IsValidGuid(l_value))
+                    {
+                        return new ArrayList();
+                    }
+                    ATGuid l_guid = new ATGuid(l_value);
+                    l_dialParams = l_dialParams.Where(d => d.Guid.Equals(l_guid));
+                }
+                return new ArrayList(l_dialParams.OrderBy(d => d.Name, StringComparer.CurrentCultureIgnoreCase).Select(d => d.Clone()).ToArray());
+            }
+        }
+
+        /// <summary>
+        /// A new dial param: empty Guid (unsaved), no numbers, internal numbers of 3 digits.
+        /// </summary>
+        public ATTDialParamObjectSerial GetNew()
+        {
+            ATTDialParamObjectSerial l_dialParam = new ATTDialParamObjectSerial(ATGuid.Empty, DateTime.Now);
+            l_dialParam.InternalCnoLength = 3;
+            return l_dialParam;
+        }
+
+        /// <summary>
+        /// Validates and stores a new dial param under a new Guid (or its own unused one).
+        /// </summary>
+        public void Create(ref ATTDialParamObjectSerial a_dialParam)
+        {
+            ATTDialParamObjectSerial l_stored = (ATTDialParamObjectSerial)a_dialParam.Clone();
+            lock (m_store.m_sync)
+            {
+                if (!l_stored.Guid.IsEmptyGuid && m_store.m_dialParams.ContainsKey(l_stored.Guid))
+                {
+                    throw new ATTConfigException("A dial param with the Guid " + l_stored.Guid + " already exists.");
+                }
+                Validate(l_stored);
+                if (l_stored.Guid.IsEmptyGuid)
+                {
+                    l_stored.Guid = ATGuid.NewGuid();
+                }
+                l_stored.ModifyTimeStamp = DateTime.Now;
+                m_store.m_dialParams.Add(l_stored.Guid, l_stored);
+                a_dialParam = (ATTDialParamObjectSerial)l_stored.Clone();
+            }
+            m_store.Fire(ATTConfigObject.DialParam, a_dialParam.Guid, ATTConfigChangeReason.New, null);
+        }
+
+        /// <summary>
+        /// Validates and stores the changes of an existing dial param.
+        /// </summary>
+        public void Modify(ref ATTDialParamObjectSerial a_dialParam)
+        {
+            ATTDialParamObjectSerial l_stored = (ATTDialParamObjectSerial)a_dialParam.Clone();
+            lock (m_store.m_sync)
+            {
+                if (!m_store.m_dialParams.ContainsKey(l_stored.Guid))
+                {
+                    throw new ATTConfigException("The dial param " + l_stored.Guid + " does not exist.");
+                }
+                Validate(l_stored);
+                l_stored.ModifyTimeStamp = DateTime.Now;
+                m_store.m_dialParams[l_stored.Guid] = l_stored;
+                a_dialParam = (ATTDialParamObjectSerial)l_stored.Clone();
+            }
+            m_store.Fire(ATTConfigObject.DialParam, a_dialParam.Guid, ATTConfigChangeReason.Unknown, null);
+        }
+
+        /// <summary>
+        /// Deletes a dial param. PBXs and lines that use it show no dial param afterwards.
+        /// </summary>
+        public void Delete(ATGuid a_guid)
+        {
+            ATTDialParamObjectSerial l_deleted;
+            lock (m_store.m_sync)
+            {
+                if (!m_store.m_dialParams.TryGetValue(a_guid, out l_deleted))
+                {
+                    throw new ATTConfigException("The dial param " + a_guid + " does not exist.");
+                }
+                m_store.m_dialParams.Remove(a_guid);
+            }
+            m_store.Fire(ATTConfigObject.DialParam, a_guid, ATTConfigChangeReason.Remove, l_deleted);
+        }
+
+        /// <summary>
+        /// Name set and unique; country code (a leading + is dropped), area and home number and
+        /// access codes digits only;
+        /// internal number length from 0 to 20.
+        /// </summary>
+        private void Validate(ATTDialParamObjectSerial a_dialParam)
+        {
+            if (string.IsNullOrWhiteSpace(a_dialParam.Name))
+            {
+                throw new ATTConfigException("The dial param name must not be empty.");
+            }
+            a_dialParam.Name = a_dialParam.Name.Trim();
+            if (m_store.m_dialParams.Values.Any(d => !d.Guid.Equals(a_dialParam.Guid) && string.Equals(d.Name, a_dialParam.Name, StringComparison.CurrentCultureIgnoreCase)))
+            {
+                throw new ATTConfigException("A dial param named \"" + a_dialParam.Name + "\" already exists.");
+            }
+            a_dialParam.CountryCode = CheckDigits((a_dialParam.CountryCode ?? string.Empty).Trim().TrimStart('+'), "country code");
+            a_dialParam.AreaCode = CheckDigits(a_dialParam.AreaCode, "area code");
+            a_dialParam.HomeNumber = CheckDigits(a_dialParam.HomeNumber, "main number");
+            a_dialParam.TrkAccessCode = CheckDigits(a_dialParam.TrkAccessCode, "trunk access code");
+            a_dialParam.TrkAccessCodePrivate = CheckDigits(a_dialParam.TrkAccessCodePrivate, "private trunk access code");
+            if (a_dialParam.InternalCnoLength < 0 || a_dialParam.InternalCnoLength > 20)
+            {
+                throw new ATTConfigException("The length of internal numbers must be between 0 and 20.");
+            }
+        }
+
+        private static string CheckDigits(string a_value, string a_field)
+        {
+            string l_value = (a_value ?? string.Empty).Trim();
+            if (!l_value.All(char.IsDigit))
+            {
+                throw new ATTConfigException("The " + a_field + " may contain digits only: " + l_value);
+            }
+            return l_value;
+        }
+
+        /// <summary>
+        /// Dial param Guid to name.
+        /// </summary>
+        public Hashtable QueryNames()
+        {
+            Hashtable l_names = new Hashtable();
+            lock (m_store.m_sync)
+            {
+                foreach (ATTDialParamObjectSerial l_dialParam in m_store.m_dialParams.Values)
+                {
+                    l_names.Add(l_dialParam.Guid, l_dialParam.Name);
+                }
+            }
+            return l_names;
+        }
+
+        /// <summary>
+        /// Known settings of a dial param.
+        /// </summary>
+        public ArrayList GetVarConfigInfo(ATTDialParamObjectSerial a_dialParam)
+        {
+            return new ArrayList
+            {
+                new ATTVarConfigInfo("InternationalPrefix", "Prefix dialled before a country code", "00", "Digits"),
+                new ATTVarConfigInfo("NationalPrefix", "Prefix dialled before an area code", "0", "Digits"),
+            };
+        }
+    }
+}

@@ -1,0 +1,34 @@
+namespace CALBEREL.Atlas.Visualization.Config.Telephony
+{
+    /// <summary>Parameter object of the line diagnostic: state, refresh, reopen and test.</summary>
+    public class CFGLineDiagnosticParam : ATVisualParamObject
+    {
+        /// <summary>Diagnostic with state name, trunk address, extension and state description.</summary>
+        public CFGLineDiagnosticParam(string a_stateName, string a_lineAddressTrk, string a_lineAddressCmp, string a_statusDescription)
+        {
+            StateName = a_stateName;
+            LineAddressTrk = a_lineAddressTrk;
+            LineAddressCmp = a_lineAddressCmp;
+            StatusDescription = a_statusDescription;
+        }
+
+        /// <summary>Name reported with the state.</summary>
+        public string StateName { get; set; }
+        /// <summary>Trunk address.</summary>
+        public string LineAddressTrk { get; set; }
+        /// <summary>Extension (DID).</summary>
+        public string LineAddressCmp { get; set; }
+        /// <summary>Complete call number: trunk address and extension.</summary>
+        public string CallNumberComplete => LineAddressTrk + LineAddressCmp;
+        /// <summary>State description.</summary>
+        public string StatusDescription { get; set; }
+        /// <summary>True asks for a fresh state.</summary>
+        public bool RefreshStatusInfo { get; set; }
+        /// <summary>True asks to reopen the line.</summary>
+        public bool ReopenLine { get; set; }
+        /// <summary>True asks to test the line.</summary>
+        public bool TestLine { get; set; }
+        /// <summary>True while a reopen or test runs.</summary>
+        public bool ActionRunning { get; set; }
+    }
+}

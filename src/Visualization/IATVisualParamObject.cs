@@ -1,0 +1,9 @@
+namespace CALBEREL.Atlas.Visualization
+{
+    /// <summary>
+    /// Marker of the objects passed to and returned from visual actions.
+    /// </summary>
+    public interface IATVisualParamObject
+    {
+    }
+}
