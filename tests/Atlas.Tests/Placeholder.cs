@@ -1,1 +1,0 @@
-namespace CALBEREL.Atlas.Tests { public class Placeholder { [Xunit.Fact] public void Builds() { } } }
