@@ -163,16 +163,23 @@ namespace CALBEREL.Atlas.Loader
             {
                 var l_type = l_action.GetType().GetCustomAttribute<ATVisualActionTypeAttribute>();
                 a_out.AppendLine($"{l_action.ActionID} | {l_action.DisplayName} | " + (l_type == null ? "(no type)" : $"{l_type.ActionType} {l_type.ActionAuthorizationLevel}{(l_type.IsContainerAction ? " container" : "")}"));
-                ATVisualActionInfo l_info = l_action.GetActionInfo(a_objectId, a_objectType, null);
-                foreach (var l_prop in l_info?.Properties ?? new Dictionary<string, object>())
+                try
                 {
-                    a_out.AppendLine($"    {l_prop.Key} = {l_prop.Value}");
+                    ATVisualActionInfo l_info = l_action.GetActionInfo(a_objectId, a_objectType, null);
+                    foreach (var l_prop in l_info?.Properties ?? new Dictionary<string, object>())
+                    {
+                        a_out.AppendLine($"    {l_prop.Key} = {l_prop.Value}");
+                    }
+                }
+                catch (Exception ex)
+                {
+                    a_out.AppendLine($"    (no action info: {ex.GetType().Name}: {ex.Message})");
                 }
             }
         }
 
         /// <summary>
-        /// exec MANAGER ACTION [CONTAINERID [OBJECTID]] [@CLASS] [NAME=VALUE ...]
+        /// exec MANAGER ACTION [CONTAINERID [OBJECTID]] [@CLASS | @MANAGER:ACTION] [NAME=VALUE ...]
         /// </summary>
         private static void Exec(StringBuilder a_out, List<string> a_args)
         {
@@ -191,7 +198,8 @@ namespace CALBEREL.Atlas.Loader
             {
                 if (l_arg.StartsWith("@"))
                 {
-                    l_param = Create(FindType(l_arg.Substring(1)));
+                    string[] l_from = l_arg.Substring(1).Split(':');
+                    l_param = l_from.Length == 2 ? Manager(l_from[0]).Actions.First(a => a.ActionID == l_from[1]).GetParameter(l_containerId, l_objectId) : Create(FindType(l_from[0]));
                     continue;
                 }
                 int l_eq = l_arg.IndexOf('=');
@@ -243,7 +251,13 @@ namespace CALBEREL.Atlas.Loader
             object l_owner = a_target;
             for (int i = 0; i < l_path.Length - 1; i++)
             {
-                l_owner = Member(l_owner, l_path[i], out _) ?? throw new InvalidOperationException(l_path[i] + " is null");
+                object l_next = Member(l_owner, l_path[i], out Type l_nextType);
+                if (l_next == null)
+                {
+                    l_next = Create(l_nextType);
+                    SetMember(l_owner, l_path[i], l_next);
+                }
+                l_owner = l_next;
             }
             object l_current = Member(l_owner, l_path[^1], out Type l_type);
             if (l_cell.Length == 4)
@@ -275,7 +289,7 @@ namespace CALBEREL.Atlas.Loader
             if (a_owner is IDictionary l_dict)
             {
                 a_type = a_owner.GetType().GetGenericArguments().LastOrDefault() ?? typeof(object);
-                return l_dict[a_name];
+                return l_dict[Key(l_dict, a_name)];
             }
             for (Type t = a_owner.GetType(); t != null; t = t.BaseType)
             {
@@ -295,6 +309,12 @@ namespace CALBEREL.Atlas.Loader
             throw new ArgumentException($"{a_owner.GetType().Name} has no member {a_name}");
         }
 
+        private static object Key(IDictionary a_dict, string a_key)
+        {
+            Type[] l_args = a_dict.GetType().GetGenericArguments();
+            return l_args.Length == 2 ? Convert(a_key, l_args[0]) : a_dict.Keys.Cast<object>().FirstOrDefault(k => k.ToString() == a_key) ?? a_key;
+        }
+
         private static void SetMember(object a_owner, string a_name, object a_value)
         {
             if (a_owner is IList l_list && int.TryParse(a_name, out int l_index))
@@ -304,7 +324,7 @@ namespace CALBEREL.Atlas.Loader
             }
             if (a_owner is IDictionary l_dict)
             {
-                l_dict[a_name] = a_value;
+                l_dict[Key(l_dict, a_name)] = a_value;
                 return;
             }
             for (Type t = a_owner.GetType(); t != null; t = t.BaseType)
