@@ -391,7 +391,8 @@ namespace CALBEREL.Atlas.Loader
         {
             string l_indent = new string(' ', a_depth * 2);
             if (a_value == null || a_value is string || a_value is DBNull || a_value.GetType().IsPrimitive || a_value.GetType().IsEnum
-                || a_value is decimal || a_value is DateTime || a_value is TimeSpan || a_value is Guid || a_value is ATGuid || a_value is byte[] || a_depth > 5)
+                || a_value is decimal || a_value is DateTime || a_value is TimeSpan || a_value is Guid || a_value is ATGuid || a_value is byte[]
+                || a_value is System.Net.IPAddress || a_value is Version || a_depth > 5)
             {
                 a_out.AppendLine($"{l_indent}{a_name} = {Text(a_value)}");
                 return;
