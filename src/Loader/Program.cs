@@ -149,7 +149,7 @@ namespace CALBEREL.Atlas.Loader
 
         private static string Arg(List<string> a_args, int a_index)
         {
-            return a_index < a_args.Count && !a_args[a_index].Contains('=') && !a_args[a_index].StartsWith("@") ? a_args[a_index] : null;
+            return a_args.Take(a_index + 1).All(a => !a.Contains('=') && !a.StartsWith("@")) && a_index < a_args.Count ? a_args[a_index] : string.Empty;
         }
 
         private static ATVisualActionManager Manager(string a_name)
@@ -184,7 +184,7 @@ namespace CALBEREL.Atlas.Loader
         private static void Exec(StringBuilder a_out, List<string> a_args)
         {
             ATVisualActionManager l_manager = Manager(a_args[0]);
-            string l_actionId = a_args[1], l_containerId = Arg(a_args, 2), l_objectId = l_containerId == null ? null : Arg(a_args, 3);
+            string l_actionId = a_args[1], l_containerId = Arg(a_args, 2), l_objectId = Arg(a_args, 3);
             ATVisualAction l_action = l_manager.Actions.FirstOrDefault(a => a.ActionID == l_actionId) ?? throw new ArgumentException("unknown action: " + l_actionId);
             object l_param = null;
             try
