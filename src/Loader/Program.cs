@@ -288,7 +288,7 @@ namespace CALBEREL.Atlas.Loader
             }
             if (a_owner is IDictionary l_dict)
             {
-                a_type = a_owner.GetType().GetGenericArguments().LastOrDefault() ?? typeof(object);
+                a_type = a_owner.GetType().GetGenericArguments().LastOrDefault() ?? l_dict.Values.Cast<object>().FirstOrDefault(v => v != null)?.GetType() ?? typeof(object);
                 return l_dict[Key(l_dict, a_name)];
             }
             for (Type t = a_owner.GetType(); t != null; t = t.BaseType)
@@ -312,7 +312,8 @@ namespace CALBEREL.Atlas.Loader
         private static object Key(IDictionary a_dict, string a_key)
         {
             Type[] l_args = a_dict.GetType().GetGenericArguments();
-            return l_args.Length == 2 ? Convert(a_key, l_args[0]) : a_dict.Keys.Cast<object>().FirstOrDefault(k => k.ToString() == a_key) ?? a_key;
+            object l_any = a_dict.Keys.Cast<object>().FirstOrDefault();
+            return l_args.Length == 2 ? Convert(a_key, l_args[0]) : a_dict.Keys.Cast<object>().FirstOrDefault(k => k.ToString() == a_key) ?? (l_any == null ? a_key : Convert(a_key, l_any.GetType()));
         }
 
         private static void SetMember(object a_owner, string a_name, object a_value)
