@@ -29,7 +29,7 @@ namespace CALBEREL.Atlas.Satellite
             public int Run;
         }
 
-        private static readonly States[] s_installSteps = { States.Installing, States.Initializing, States.UpdatingPbxconfig, States.Configurated, States.Starting, States.Running };
+        private static readonly States[] s_installSteps = { States.Updating, States.Installing, States.Initializing, States.UpdatingPbxconfig, States.Configurated, States.Starting, States.Running };
         private static readonly States[] s_removable = { States.Unknown, States.Adding, States.TryAssign, States.SatelliteReady, States.Failure, States.Stopped, States.Running };
         private static readonly States[] s_disconnected = { States.Unknown, States.Adding, States.TryAssign, States.Failure, States.Removing };
         private static readonly States[] s_pbxStates = { States.Starting, States.Running, States.Stopping, States.Stopped };
@@ -148,7 +148,8 @@ namespace CALBEREL.Atlas.Satellite
 
         /// <summary>
         /// Adding -> TryAssign at once; then Failure when the appliance refuses the root password
-        /// (an empty one), else SatelliteReady and on through the installation to Running.
+        /// (an empty one), else SatelliteReady and on through the software update and the
+        /// installation to Running.
         /// </summary>
         public Task StartAssign(ATGuid a_satelliteGuid, string a_rootPassword)
         {

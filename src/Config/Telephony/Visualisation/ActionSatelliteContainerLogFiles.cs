@@ -39,7 +39,7 @@ namespace CALBEREL.Atlas.Config.Telephony.Visualisation
                     satelliteHost = satInfo.SatelliteInfo.SatelliteHost;
                     var logFiles = satMan.GetAllLogFiles(param.GuidPBX.Value).Result;
                     allLogFiles.AddRange(logFiles.OrderBy(l => l.ComponentName).Select(l => new Tuple<string, string, string, DateTime>(param.GuidPBX.ToString(), l.ComponentName, l.FilePath, l.CreationTime)));
-                    param.NamePBX = ConfigVisTelephonyServices.GetPBXName(param.GuidPBX.Value);
+                    param.NamePBX = satInfo.SatelliteInfo.SatelliteName;
                 }
                 else
                 {

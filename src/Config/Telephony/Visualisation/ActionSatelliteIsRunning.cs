@@ -49,9 +49,9 @@ namespace CALBEREL.Atlas.Config.Telephony.Visualisation
             var satelliteInfo = satMan.GetSatelliteInfo(satelliteGuid);
             // Stored before the state check so errors below can name the host.
             host = satelliteInfo.SatelliteInfo.SatelliteHost;
-            // Only the Configurated state counts as running; every other state gives an error with
+            // Only the Running state counts as running; every other state gives an error with
             // the host.
-            if (satelliteInfo.State == StateMachine.States.Configurated) return new ATVisualActionResultOk(a_param);
+            if (satelliteInfo.State == StateMachine.States.Running) return new ATVisualActionResultOk(a_param);
           }
         }
 

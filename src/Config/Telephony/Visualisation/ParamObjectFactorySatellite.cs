@@ -128,6 +128,7 @@ namespace CALBEREL.Atlas.Config.Telephony.Visualisation
                 case States.Removing:
                 case States.Starting:
                 case States.Stopping:
+                case States.Stopped:
                     cfgState = CFGSatellite.CFGSatelliteState.PBX_Stopped;
                     break;
 
