@@ -111,10 +111,11 @@ namespace CALBEREL.Atlas.Visualization.Config.Telephony
                 containerConferencing.ConferenceAutoAuthEnabled = conSetting.GetVarConfigBool("ConferenceAutoAuthEnabled", containerConferencing.ConferenceAutoAuthEnabled);
 
                 int closeModTimeout = conSetting.GetVarConfigInt("ConferenceModeratorTimeout", containerConferencing.ConferenceCloseModTimeout);
-                // A negative timeout means closing is off; zero or more selects the timeout mode,
-                // so "immediately" is never set here and a stored 0 shows as a timeout of 0.
+                // A negative timeout means closing is off, zero closing immediately, more the
+                // timeout mode.
                 containerConferencing.ConferenceCloseModOff = closeModTimeout < 0;
-                containerConferencing.ConferenceCloseModOnTimeout = closeModTimeout >= 0;
+                containerConferencing.ConferenceCloseModOnImmediatly = closeModTimeout == 0;
+                containerConferencing.ConferenceCloseModOnTimeout = closeModTimeout > 0;
                 if (containerConferencing.ConferenceCloseModOnTimeout) containerConferencing.ConferenceCloseModTimeout = closeModTimeout;
 
                 containerConferencing.ConferenceComfortNoise = conSetting.GetVarConfigBool("ConferenceComfortNoise", containerConferencing.ConferenceComfortNoise);
@@ -122,10 +123,11 @@ namespace CALBEREL.Atlas.Visualization.Config.Telephony
                 containerConferencing.ConferencingEnabled = conSetting.Enabled;
 
                 // These names are left out of the extended table because they have their own
-                // fields; comfort noise is not in the list and so appears in both places.
+                // fields.
                 containerConferencing.ExtendedSettings = ParamObjectFactory.GetCTIParameters(conSetting.VarConfig, new string[]{ "ConferenceAutoAuthEnabled",
                                                                                                                                 "ConferenceModeratorTimeout",
-                                                                                                                                "ConferencePinLength"
+                                                                                                                                "ConferencePinLength",
+                                                                                                                                "ConferenceComfortNoise"
                 });
 
                 containerConferencing.ModifyTimeStamp = conSetting.ModifyTimeStamp;

@@ -174,11 +174,11 @@ namespace CALBEREL.Atlas.Visualization.Config.Telephony
              ATUri.UriKind.TurnUri,
              ATUri.UriKind.TurnsUri
                     });
-                    // Unlike STUN, a bare TURN host falls back to the secure "turns:" scheme.
+                    // Like STUN, a bare TURN host falls back to the plain "turn:" scheme.
                     if (!tuple2.Item1)
-                        tuple2 = ATUri.TryParse(string.Format("turns:{0}:{1}", (object)a_cfgStunTurnServer.Uri, (object)a_cfgStunTurnServer.Port), false, new ATUri.UriKind[1]
+                        tuple2 = ATUri.TryParse(string.Format("turn:{0}:{1}", (object)a_cfgStunTurnServer.Uri, (object)a_cfgStunTurnServer.Port), false, new ATUri.UriKind[1]
                         {
-               ATUri.UriKind.TurnsUri
+               ATUri.UriKind.TurnUri
                         });
                     if (!tuple2.Item1)
                         throw new Exception(ResX.Ids_ErrActionWrongObjectType);
@@ -192,7 +192,7 @@ namespace CALBEREL.Atlas.Visualization.Config.Telephony
                     atSettings.SetSetting("channel", a_cfgStunTurnServer.Channel);
                     return atSettings;
                 case StunTurnType.B6:
-                    atSettings.UserName = a_cfgStunTurnServer.Ident;
+                    atSettings.UserName = a_cfgStunTurnServer.Bit6Id;
                     atSettings.Password = a_cfgStunTurnServer.SecretToken;
                     return atSettings;
                 // NexSpeed needs nothing beyond the common fields set in the initializer.
