@@ -42,6 +42,7 @@ namespace CALBEREL.Atlas.Visualization.Config.Telephony
             result = Task.Delay(1000).ContinueWith(t => admin.FindPBXLog(param.GuidPBX, null, false, true).Where(i => string.Equals(i.Item2, param.Path, StringComparison.InvariantCultureIgnoreCase)).ToArray()).Result;
           }
           
+          param.Log = string.Empty;
           if (result.Length.Equals(1) && File.Exists(param.Path))
           {
             var reader = new FileInfo(param.Path);
