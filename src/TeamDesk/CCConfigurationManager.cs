@@ -113,15 +113,15 @@ namespace CALBEREL.Atlas.TeamDesk
             }
         }
 
-        /// <summary>Removes a sound and its file; an unknown ID throws.</summary>
+        /// <summary>
+        /// Removes a sound and its file. An unknown ID does nothing: the multi-delete calls this even
+        /// when its lookup found no sound, and an exception would stop the rest of its batch.
+        /// </summary>
         public void RemoveSound(Guid a_id)
         {
             lock (m_lock)
             {
-                if (m_sounds.RemoveAll(s => s.ID == a_id) == 0)
-                {
-                    throw new KeyNotFoundException("Unknown sound " + a_id + ".");
-                }
+                m_sounds.RemoveAll(s => s.ID == a_id);
                 File.Delete(SoundFile(a_id));
             }
         }

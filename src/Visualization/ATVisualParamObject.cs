@@ -92,7 +92,8 @@ namespace CALBEREL.Atlas.Visualization
             {
                 foreach (FieldInfo l_field in l_type.GetFields(l_flags))
                 {
-                    if (!l_field.Name.Contains('<') && !typeof(Delegate).IsAssignableFrom(l_field.FieldType))
+                    // Auto-property backing fields are skipped only where the properties themselves are read.
+                    if ((!a_withProperties || !l_field.Name.Contains('<')) && !typeof(Delegate).IsAssignableFrom(l_field.FieldType))
                     {
                         yield return Tuple.Create(l_type, (MemberInfo)l_field);
                     }
