@@ -238,8 +238,8 @@ namespace CALBEREL.Atlas.Telephony.Config
         }
 
         /// <summary>
-        /// True when the user has a main line (position 0) on a PBX line, so an any-device line can
-        /// be added; false when the user must be set up first.
+        /// Dry run of CreateFmcLine: true when the user's any-device line is already in place (FMC
+        /// is ready), false when activating would create it.
         /// </summary>
         public bool TryCreateFmcLine(ATGuid a_gatewayGuid, ATUserSerial a_user)
         {
@@ -247,7 +247,7 @@ namespace CALBEREL.Atlas.Telephony.Config
             CheckUser(a_user);
             lock (m_store.m_sync)
             {
-                return m_store.m_virtualLines.Values.Any(v => v.ParentGuid.Equals(a_user.ObjectGuid) && v.ChildIndex == 0 && !IsFmcLine(v) && !v.PrimaryLine.IsEmptyGuid);
+                return m_store.m_virtualLines.Values.Any(v => v.ParentGuid.Equals(a_user.ObjectGuid) && IsFmcLine(v));
             }
         }
 

@@ -36,7 +36,7 @@ namespace CALBEREL.Atlas.Telephony.Config
         /// <summary>Removes the user's any-device lines.</summary>
         void DeleteFmcLine(ATUserSerial a_user);
 
-        /// <summary>True when an any-device line can be created for the user on the gateway.</summary>
+        /// <summary>Dry run of CreateFmcLine: true when the user's any-device line is already in place, false when activating would create it.</summary>
         bool TryCreateFmcLine(ATGuid a_gatewayGuid, ATUserSerial a_user);
     }
 }
