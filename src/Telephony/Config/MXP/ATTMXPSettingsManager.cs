@@ -26,7 +26,7 @@ namespace CALBEREL.Atlas.Telephony.Config.MXP
         public ATTMXPCertInfoFilterFlags FilterFlags { get; set; }
 
         /// <summary>
-        /// Removes all certificates and sessions.
+        /// Removes all certificates and sessions and sets the view filter back to the normal view.
         /// </summary>
         public void Clear()
         {
@@ -34,6 +34,7 @@ namespace CALBEREL.Atlas.Telephony.Config.MXP
             {
                 m_certs.Clear();
                 m_logs.Clear();
+                FilterFlags = ATTMXPCertInfoFilterFlags.None;
             }
         }
 
