@@ -427,6 +427,7 @@ namespace CALBEREL.Atlas.Telephony.Config
             l_report.Message = l_endpoint.Reachable
                 ? "The PBX " + a_pbx.Name + " accepts connections at " + l_endpoint.Host + ":" + l_endpoint.Port + "."
                 : "The PBX " + a_pbx.Name + " could not be reached.";
+            CALBEREL.Atlas.Stubs.Pbx.PbxSystems.Instance.ReportConnectionTest(a_pbx.Guid, l_endpoint.Reachable, l_report.Message + (l_endpoint.Reachable ? "" : " (" + l_endpoint.Error + ")"));
             return l_report;
         }
 
