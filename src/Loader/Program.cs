@@ -457,7 +457,7 @@ namespace CALBEREL.Atlas.Loader
             var l_names = new HashSet<string>();
             for (Type t = a_type; t != null && t != typeof(object) && t != typeof(ATVisualParamObject); t = t.BaseType)
             {
-                foreach (MemberInfo m in t.GetFields(cMembers | BindingFlags.DeclaredOnly).Where(f => f.IsPublic || f.Name.StartsWith("m_"))
+                foreach (MemberInfo m in t.GetFields(cMembers | BindingFlags.DeclaredOnly).Where(f => f.IsPublic || (f.Name.StartsWith("m_") && t.Assembly == typeof(Program).Assembly))
                     .Concat<MemberInfo>(t.GetProperties(BindingFlags.Instance | BindingFlags.Public | BindingFlags.DeclaredOnly).Where(p => p.GetIndexParameters().Length == 0)))
                 {
                     if (l_names.Add(m.Name))
