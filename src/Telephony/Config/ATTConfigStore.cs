@@ -17,14 +17,10 @@ namespace CALBEREL.Atlas.Telephony.Config
     {
         /// <summary>Parent of fixnet PBXs in listings.</summary>
         public static readonly ATGuid PBXContainerGuid = new ATGuid("00000000-0000-0000-0000-000000000711");
-        /// <summary>Parent of mobile PBXs in listings.</summary>
-        public static readonly ATGuid MobilePBXContainerGuid = new ATGuid("00000000-0000-0000-0000-000000000712");
         /// <summary>Parent of lines in listings.</summary>
         public static readonly ATGuid LineContainerGuid = new ATGuid("00000000-0000-0000-0000-000000000713");
         /// <summary>Parent of dial params in listings.</summary>
         public static readonly ATGuid DialParamContainerGuid = new ATGuid("00000000-0000-0000-0000-000000000714");
-        /// <summary>Parent of softswitch PBXs and gateways in listings.</summary>
-        public static readonly ATGuid FreeSwitchContainerGuid = new ATGuid("00000000-0000-0000-0000-000000000715");
         /// <summary>Guid of the CTI log container.</summary>
         public static readonly ATGuid TelephonyLogContainerGuid = new ATGuid("00000000-0000-0000-0000-000000000716");
 
