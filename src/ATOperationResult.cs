@@ -45,14 +45,6 @@ namespace CALBEREL.Atlas
         public T Data { get; }
 
         /// <summary>
-        /// The messages.
-        /// </summary>
-        public IReadOnlyList<string> Messages
-        {
-            get { return m_messages; }
-        }
-
-        /// <summary>
         /// The messages, one a line.
         /// </summary>
         public string GetConcatenatedMessages()

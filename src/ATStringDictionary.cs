@@ -43,14 +43,6 @@ namespace CALBEREL.Atlas
         }
 
         /// <summary>
-        /// The values.
-        /// </summary>
-        public ICollection<string> Values
-        {
-            get { return m_values.Values; }
-        }
-
-        /// <summary>
         /// Adds an entry; throws ArgumentException when the key exists.
         /// </summary>
         public void Add(string a_key, string a_value)

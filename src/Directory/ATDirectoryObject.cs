@@ -61,12 +61,6 @@ namespace CALBEREL.Atlas.Directory
             }
         }
 
-        /// <summary>Number of properties.</summary>
-        public int Count
-        {
-            get { return m_properties.Count; }
-        }
-
         /// <summary>
         /// Adds (or replaces) a property with its values.
         /// </summary>

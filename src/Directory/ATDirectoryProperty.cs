@@ -44,12 +44,6 @@ namespace CALBEREL.Atlas.Directory
             get { return m_values[a_index]; }
         }
 
-        /// <summary>Number of values.</summary>
-        public int Count
-        {
-            get { return m_values.Length; }
-        }
-
         /// <summary>A copy of all values.</summary>
         public string[] ValueArray
         {

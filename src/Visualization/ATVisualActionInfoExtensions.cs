@@ -14,7 +14,6 @@ namespace CALBEREL.Atlas.Visualization
             public const string Hidden = "Hidden";
             public const string ConfirmText = "ConfirmText";
             public const string DefaultAction = "DefaultAction";
-            public const string Disabled = "Disabled";
             public const string ClientScript = "ClientScript";
         }
     }

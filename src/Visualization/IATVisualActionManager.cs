@@ -13,11 +13,6 @@ namespace CALBEREL.Atlas.Visualization
         string Name { get; }
 
         /// <summary>
-        /// Module the manager belongs to.
-        /// </summary>
-        string ModuleId { get; }
-
-        /// <summary>
         /// The actions of the manager, in the order they were added.
         /// </summary>
         IReadOnlyList<ATVisualAction> Actions { get; }
