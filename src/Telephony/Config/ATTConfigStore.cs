@@ -1,4 +1,5 @@
 using System;
+using System.Collections;
 using System.Collections.Generic;
 using System.Linq;
 
@@ -184,6 +185,124 @@ namespace CALBEREL.Atlas.Telephony.Config
                     LogConfig.Generic.LOG_ERROR("ATTConfigStore.Fire", l_ex);
                 }
             }
+        }
+
+        /// <summary>
+        /// Copies of the objects of a_objects, sorted by name: all for an empty (or null) a_value,
+        /// the one object for a Guid, none for anything else.
+        /// </summary>
+        internal ArrayList QueryObjects<T>(Dictionary<ATGuid, T> a_objects, string a_value) where T : ATTConfigObjectSerial
+        {
+            string l_value = (a_value ?? string.Empty).Trim();
+            lock (m_sync)
+            {
+                IEnumerable<T> l_objects = a_objects.Values;
+                if (l_value.Length > 0)
+                {
+                    if (!ATGuid.IsValidGuid(l_value))
+                    {
+                        return new ArrayList();
+                    }
+                    ATGuid l_guid = new ATGuid(l_value);
+                    l_objects = l_objects.Where(o => o.Guid.Equals(l_guid));
+                }
+                return SortedCopies(l_objects);
+            }
+        }
+
+        /// <summary>
+        /// Copies of the objects, sorted by name; the caller holds the store lock.
+        /// </summary>
+        internal static ArrayList SortedCopies<T>(IEnumerable<T> a_objects) where T : ATTConfigObjectSerial
+        {
+            return new ArrayList(a_objects.OrderBy(o => o.Name, StringComparer.CurrentCultureIgnoreCase).Select(o => o.Clone()).ToArray());
+        }
+
+        /// <summary>
+        /// Guid of each object of a_objects to the value a_select takes from it.
+        /// </summary>
+        internal Hashtable MapObjects<T>(Dictionary<ATGuid, T> a_objects, Func<T, object> a_select) where T : ATTConfigObjectSerial
+        {
+            Hashtable l_map = new Hashtable();
+            lock (m_sync)
+            {
+                foreach (T l_object in a_objects.Values)
+                {
+                    l_map.Add(l_object.Guid, a_select(l_object));
+                }
+            }
+            return l_map;
+        }
+
+        /// <summary>
+        /// Validates a copy of a new object, gives it a new Guid (unless it brings its own unused
+        /// one), stamps it, runs a_prepare (when given) and stores it in a_objects; a_object gets a
+        /// copy of what was stored. Fires New after the lock is released. a_noun names the kind in
+        /// messages ("A line with the Guid ... already exists.").
+        /// </summary>
+        internal void CreateObject<T>(ref T a_object, Dictionary<ATGuid, T> a_objects, ATTConfigObject a_kind, string a_noun, Action<T> a_validate, Action<T> a_prepare = null) where T : ATTConfigObjectSerial
+        {
+            T l_stored = (T)a_object.Clone();
+            lock (m_sync)
+            {
+                if (!l_stored.Guid.IsEmptyGuid && a_objects.ContainsKey(l_stored.Guid))
+                {
+                    throw new ATTConfigException("A " + a_noun + " with the Guid " + l_stored.Guid + " already exists.");
+                }
+                a_validate(l_stored);
+                if (l_stored.Guid.IsEmptyGuid)
+                {
+                    l_stored.Guid = ATGuid.NewGuid();
+                }
+                l_stored.ModifyTimeStamp = DateTime.Now;
+                a_prepare?.Invoke(l_stored);
+                a_objects.Add(l_stored.Guid, l_stored);
+                a_object = (T)l_stored.Clone();
+            }
+            Fire(a_kind, a_object.Guid, ATTConfigChangeReason.New, null);
+        }
+
+        /// <summary>
+        /// Validates a copy of an existing object, stamps it, runs a_prepare (when given) and
+        /// replaces the stored one; a_object gets a copy of what was stored. After the lock is
+        /// released a_beforeFire (when given) runs with the Guid, then Unknown is fired.
+        /// </summary>
+        internal void ModifyObject<T>(ref T a_object, Dictionary<ATGuid, T> a_objects, ATTConfigObject a_kind, string a_noun, Action<T> a_validate, Action<T> a_prepare = null, Action<ATGuid> a_beforeFire = null) where T : ATTConfigObjectSerial
+        {
+            T l_stored = (T)a_object.Clone();
+            lock (m_sync)
+            {
+                if (!a_objects.ContainsKey(l_stored.Guid))
+                {
+                    throw new ATTConfigException("The " + a_noun + " " + l_stored.Guid + " does not exist.");
+                }
+                a_validate(l_stored);
+                l_stored.ModifyTimeStamp = DateTime.Now;
+                a_prepare?.Invoke(l_stored);
+                a_objects[l_stored.Guid] = l_stored;
+                a_object = (T)l_stored.Clone();
+            }
+            a_beforeFire?.Invoke(a_object.Guid);
+            Fire(a_kind, a_object.Guid, ATTConfigChangeReason.Unknown, null);
+        }
+
+        /// <summary>
+        /// Removes an existing object from a_objects. After the lock is released a_beforeFire
+        /// (when given) runs with the Guid, then Remove is fired with the removed object.
+        /// </summary>
+        internal void DeleteObject<T>(ATGuid a_guid, Dictionary<ATGuid, T> a_objects, ATTConfigObject a_kind, string a_noun, Action<ATGuid> a_beforeFire = null) where T : ATTConfigObjectSerial
+        {
+            T l_deleted;
+            lock (m_sync)
+            {
+                if (!a_objects.TryGetValue(a_guid, out l_deleted))
+                {
+                    throw new ATTConfigException("The " + a_noun + " " + a_guid + " does not exist.");
+                }
+                a_objects.Remove(a_guid);
+            }
+            a_beforeFire?.Invoke(a_guid);
+            Fire(a_kind, a_guid, ATTConfigChangeReason.Remove, l_deleted);
         }
 
         /// <summary>

@@ -1,6 +1,5 @@
 using System;
 using System.Collections;
-using System.Collections.Generic;
 using System.Linq;
 
 using CALBEREL.Atlas.Telephony.Config.Queue;
@@ -25,21 +24,7 @@ namespace CALBEREL.Atlas.Telephony.Config
         /// </summary>
         public ArrayList Query(ATTDialParamQueryParam a_param, string a_value)
         {
-            string l_value = (a_value ?? string.Empty).Trim();
-            lock (m_store.m_sync)
-            {
-                IEnumerable<ATTDialParamObjectSerial> l_dialParams = m_store.m_dialParams.Values;
-                if (l_value.Length > 0)
-                {
-                    if (!ATGuid.IsValidGuid(l_value))
-                    {
-                        return new ArrayList();
-                    }
-                    ATGuid l_guid = new ATGuid(l_value);
-                    l_dialParams = l_dialParams.Where(d => d.Guid.Equals(l_guid));
-                }
-                return new ArrayList(l_dialParams.OrderBy(d => d.Name, StringComparer.CurrentCultureIgnoreCase).Select(d => d.Clone()).ToArray());
-            }
+            return m_store.QueryObjects(m_store.m_dialParams, a_value);
         }
 
         /// <summary>
@@ -57,23 +42,7 @@ namespace CALBEREL.Atlas.Telephony.Config
         /// </summary>
         public void Create(ref ATTDialParamObjectSerial a_dialParam)
         {
-            ATTDialParamObjectSerial l_stored = (ATTDialParamObjectSerial)a_dialParam.Clone();
-            lock (m_store.m_sync)
-            {
-                if (!l_stored.Guid.IsEmptyGuid && m_store.m_dialParams.ContainsKey(l_stored.Guid))
-                {
-                    throw new ATTConfigException("A dial param with the Guid " + l_stored.Guid + " already exists.");
-                }
-                Validate(l_stored);
-                if (l_stored.Guid.IsEmptyGuid)
-                {
-                    l_stored.Guid = ATGuid.NewGuid();
-                }
-                l_stored.ModifyTimeStamp = DateTime.Now;
-                m_store.m_dialParams.Add(l_stored.Guid, l_stored);
-                a_dialParam = (ATTDialParamObjectSerial)l_stored.Clone();
-            }
-            m_store.Fire(ATTConfigObject.DialParam, a_dialParam.Guid, ATTConfigChangeReason.New, null);
+            m_store.CreateObject(ref a_dialParam, m_store.m_dialParams, ATTConfigObject.DialParam, "dial param", Validate);
         }
 
         /// <summary>
@@ -81,19 +50,7 @@ namespace CALBEREL.Atlas.Telephony.Config
         /// </summary>
         public void Modify(ref ATTDialParamObjectSerial a_dialParam)
         {
-            ATTDialParamObjectSerial l_stored = (ATTDialParamObjectSerial)a_dialParam.Clone();
-            lock (m_store.m_sync)
-            {
-                if (!m_store.m_dialParams.ContainsKey(l_stored.Guid))
-                {
-                    throw new ATTConfigException("The dial param " + l_stored.Guid + " does not exist.");
-                }
-                Validate(l_stored);
-                l_stored.ModifyTimeStamp = DateTime.Now;
-                m_store.m_dialParams[l_stored.Guid] = l_stored;
-                a_dialParam = (ATTDialParamObjectSerial)l_stored.Clone();
-            }
-            m_store.Fire(ATTConfigObject.DialParam, a_dialParam.Guid, ATTConfigChangeReason.Unknown, null);
+            m_store.ModifyObject(ref a_dialParam, m_store.m_dialParams, ATTConfigObject.DialParam, "dial param", Validate);
         }
 
         /// <summary>
@@ -101,16 +58,7 @@ namespace CALBEREL.Atlas.Telephony.Config
         /// </summary>
         public void Delete(ATGuid a_guid)
         {
-            ATTDialParamObjectSerial l_deleted;
-            lock (m_store.m_sync)
-            {
-                if (!m_store.m_dialParams.TryGetValue(a_guid, out l_deleted))
-                {
-                    throw new ATTConfigException("The dial param " + a_guid + " does not exist.");
-                }
-                m_store.m_dialParams.Remove(a_guid);
-            }
-            m_store.Fire(ATTConfigObject.DialParam, a_guid, ATTConfigChangeReason.Remove, l_deleted);
+            m_store.DeleteObject(a_guid, m_store.m_dialParams, ATTConfigObject.DialParam, "dial param");
         }
 
         /// <summary>
@@ -155,15 +103,7 @@ namespace CALBEREL.Atlas.Telephony.Config
         /// </summary>
         public Hashtable QueryNames()
         {
-            Hashtable l_names = new Hashtable();
-            lock (m_store.m_sync)
-            {
-                foreach (ATTDialParamObjectSerial l_dialParam in m_store.m_dialParams.Values)
-                {
-                    l_names.Add(l_dialParam.Guid, l_dialParam.Name);
-                }
-            }
-            return l_names;
+            return m_store.MapObjects(m_store.m_dialParams, d => d.Name);
         }
 
         /// <summary>

@@ -103,21 +103,8 @@ namespace CALBEREL.Atlas.Telephony.Config
         /// </summary>
         public string UserLineFormatTemplate
         {
-            get
-            {
-                lock (m_store.m_sync)
-                {
-                    return m_store.m_userLineFormatTemplate;
-                }
-            }
-            set
-            {
-                string l_template = CheckTemplate(value);
-                lock (m_store.m_sync)
-                {
-                    m_store.m_userLineFormatTemplate = l_template;
-                }
-            }
+            get { return ReadTemplate(ref m_store.m_userLineFormatTemplate); }
+            set { WriteTemplate(ref m_store.m_userLineFormatTemplate, value); }
         }
 
         /// <summary>
@@ -125,21 +112,8 @@ namespace CALBEREL.Atlas.Telephony.Config
         /// </summary>
         public string UserMasterLineFormatTemplate
         {
-            get
-            {
-                lock (m_store.m_sync)
-                {
-                    return m_store.m_userMasterLineFormatTemplate;
-                }
-            }
-            set
-            {
-                string l_template = CheckTemplate(value);
-                lock (m_store.m_sync)
-                {
-                    m_store.m_userMasterLineFormatTemplate = l_template;
-                }
-            }
+            get { return ReadTemplate(ref m_store.m_userMasterLineFormatTemplate); }
+            set { WriteTemplate(ref m_store.m_userMasterLineFormatTemplate, value); }
         }
 
         /// <summary>
@@ -150,6 +124,29 @@ namespace CALBEREL.Atlas.Telephony.Config
         public ArrayList UserLineFormatTemplates
         {
             get { return new ArrayList(s_templates); }
+        }
+
+        /// <summary>
+        /// Reads a template field of the store under its lock.
+        /// </summary>
+        private string ReadTemplate(ref string a_field)
+        {
+            lock (m_store.m_sync)
+            {
+                return a_field;
+            }
+        }
+
+        /// <summary>
+        /// Checks a template and writes it, trimmed, to a template field of the store under its lock.
+        /// </summary>
+        private void WriteTemplate(ref string a_field, string a_template)
+        {
+            string l_template = CheckTemplate(a_template);
+            lock (m_store.m_sync)
+            {
+                a_field = l_template;
+            }
         }
 
         private static string CheckTemplate(string a_template)

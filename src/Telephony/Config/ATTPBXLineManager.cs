@@ -1,6 +1,5 @@
 using System;
 using System.Collections;
-using System.Collections.Generic;
 using System.Linq;
 
 using CALBEREL.Atlas.Telephony.Config.Queue;
@@ -25,21 +24,7 @@ namespace CALBEREL.Atlas.Telephony.Config
         /// </summary>
         public ArrayList Query(ATTPBXLineQueryParam a_param, string a_value)
         {
-            string l_value = (a_value ?? string.Empty).Trim();
-            lock (m_store.m_sync)
-            {
-                IEnumerable<ATTPBXLineObjectSerial> l_lines = m_store.m_lines.Values;
-                if (l_value.Length > 0)
-                {
-                    if (!ATGuid.IsValidGuid(l_value))
-                    {
-                        return new ArrayList();
-                    }
-                    ATGuid l_guid = new ATGuid(l_value);
-                    l_lines = l_lines.Where(l => l.Guid.Equals(l_guid));
-                }
-                return new ArrayList(l_lines.OrderBy(l => l.Name, StringComparer.CurrentCultureIgnoreCase).Select(l => l.Clone()).ToArray());
-            }
+            return m_store.QueryObjects(m_store.m_lines, a_value);
         }
 
         /// <summary>
@@ -64,23 +49,7 @@ namespace CALBEREL.Atlas.Telephony.Config
         /// </summary>
         public void Create(ref ATTPBXLineObjectSerial a_line)
         {
-            ATTPBXLineObjectSerial l_stored = (ATTPBXLineObjectSerial)a_line.Clone();
-            lock (m_store.m_sync)
-            {
-                if (!l_stored.Guid.IsEmptyGuid && m_store.m_lines.ContainsKey(l_stored.Guid))
-                {
-                    throw new ATTConfigException("A line with the Guid " + l_stored.Guid + " already exists.");
-                }
-                Validate(l_stored);
-                if (l_stored.Guid.IsEmptyGuid)
-                {
-                    l_stored.Guid = ATGuid.NewGuid();
-                }
-                l_stored.ModifyTimeStamp = DateTime.Now;
-                m_store.m_lines.Add(l_stored.Guid, l_stored);
-                a_line = (ATTPBXLineObjectSerial)l_stored.Clone();
-            }
-            m_store.Fire(ATTConfigObject.PBXLine, a_line.Guid, ATTConfigChangeReason.New, null);
+            m_store.CreateObject(ref a_line, m_store.m_lines, ATTConfigObject.PBXLine, "line", Validate);
         }
 
         /// <summary>
@@ -88,23 +57,7 @@ namespace CALBEREL.Atlas.Telephony.Config
         /// </summary>
         public void Modify(ref ATTPBXLineObjectSerial a_line)
         {
-            ATTPBXLineObjectSerial l_stored = (ATTPBXLineObjectSerial)a_line.Clone();
-            lock (m_store.m_sync)
-            {
-                if (!m_store.m_lines.ContainsKey(l_stored.Guid))
-                {
-                    throw new ATTConfigException("The line " + l_stored.Guid + " does not exist.");
-                }
-                Validate(l_stored);
-                l_stored.ModifyTimeStamp = DateTime.Now;
-                m_store.m_lines[l_stored.Guid] = l_stored;
-                a_line = (ATTPBXLineObjectSerial)l_stored.Clone();
-            }
-            if (m_store.IsConferencingLine(a_line.Guid))
-            {
-                m_store.PublishConferencingLine();
-            }
-            m_store.Fire(ATTConfigObject.PBXLine, a_line.Guid, ATTConfigChangeReason.Unknown, null);
+            m_store.ModifyObject(ref a_line, m_store.m_lines, ATTConfigObject.PBXLine, "line", Validate, a_beforeFire: PublishIfConferencingLine);
         }
 
         /// <summary>
@@ -112,20 +65,19 @@ namespace CALBEREL.Atlas.Telephony.Config
         /// </summary>
         public void Delete(ATGuid a_guid)
         {
-            ATTPBXLineObjectSerial l_deleted;
-            lock (m_store.m_sync)
-            {
-                if (!m_store.m_lines.TryGetValue(a_guid, out l_deleted))
-                {
-                    throw new ATTConfigException("The line " + a_guid + " does not exist.");
-                }
-                m_store.m_lines.Remove(a_guid);
-            }
+            m_store.DeleteObject(a_guid, m_store.m_lines, ATTConfigObject.PBXLine, "line", PublishIfConferencingLine);
+        }
+
+        /// <summary>
+        /// Republishes the conferencing line after it changed; runs outside the store lock, before
+        /// the change event.
+        /// </summary>
+        private void PublishIfConferencingLine(ATGuid a_guid)
+        {
             if (m_store.IsConferencingLine(a_guid))
             {
                 m_store.PublishConferencingLine();
             }
-            m_store.Fire(ATTConfigObject.PBXLine, a_guid, ATTConfigChangeReason.Remove, l_deleted);
         }
 
         /// <summary>

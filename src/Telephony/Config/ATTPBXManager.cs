@@ -106,7 +106,7 @@ namespace CALBEREL.Atlas.Telephony.Config
                 {
                     return new ArrayList();
                 }
-                return new ArrayList(l_pbxs.OrderBy(p => p.Name, StringComparer.CurrentCultureIgnoreCase).Select(p => p.Clone()).ToArray());
+                return ATTConfigStore.SortedCopies(l_pbxs);
             }
         }
 
@@ -139,23 +139,7 @@ namespace CALBEREL.Atlas.Telephony.Config
         /// </summary>
         public void Create(ref ATTPBXObjectSerial a_pbx)
         {
-            ATTPBXObjectSerial l_stored = (ATTPBXObjectSerial)a_pbx.Clone();
-            lock (m_store.m_sync)
-            {
-                if (!l_stored.Guid.IsEmptyGuid && m_store.m_pbxs.ContainsKey(l_stored.Guid))
-                {
-                    throw new ATTConfigException("A PBX with the Guid " + l_stored.Guid + " already exists.");
-                }
-                Validate(l_stored);
-                if (l_stored.Guid.IsEmptyGuid)
-                {
-                    l_stored.Guid = ATGuid.NewGuid();
-                }
-                Prepare(l_stored);
-                m_store.m_pbxs.Add(l_stored.Guid, l_stored);
-                a_pbx = (ATTPBXObjectSerial)l_stored.Clone();
-            }
-            m_store.Fire(ATTConfigObject.PBX, a_pbx.Guid, ATTConfigChangeReason.New, null);
+            m_store.CreateObject(ref a_pbx, m_store.m_pbxs, ATTConfigObject.PBX, "PBX", Validate, Prepare);
         }
 
         /// <summary>
@@ -163,19 +147,7 @@ namespace CALBEREL.Atlas.Telephony.Config
         /// </summary>
         public void Modify(ref ATTPBXObjectSerial a_pbx)
         {
-            ATTPBXObjectSerial l_stored = (ATTPBXObjectSerial)a_pbx.Clone();
-            lock (m_store.m_sync)
-            {
-                if (!m_store.m_pbxs.ContainsKey(l_stored.Guid))
-                {
-                    throw new ATTConfigException("The PBX " + l_stored.Guid + " does not exist.");
-                }
-                Validate(l_stored);
-                Prepare(l_stored);
-                m_store.m_pbxs[l_stored.Guid] = l_stored;
-                a_pbx = (ATTPBXObjectSerial)l_stored.Clone();
-            }
-            m_store.Fire(ATTConfigObject.PBX, a_pbx.Guid, ATTConfigChangeReason.Unknown, null);
+            m_store.ModifyObject(ref a_pbx, m_store.m_pbxs, ATTConfigObject.PBX, "PBX", Validate, Prepare);
         }
 
         /// <summary>
@@ -183,16 +155,7 @@ namespace CALBEREL.Atlas.Telephony.Config
         /// </summary>
         public void Delete(ATGuid a_guid)
         {
-            ATTPBXObjectSerial l_deleted;
-            lock (m_store.m_sync)
-            {
-                if (!m_store.m_pbxs.TryGetValue(a_guid, out l_deleted))
-                {
-                    throw new ATTConfigException("The PBX " + a_guid + " does not exist.");
-                }
-                m_store.m_pbxs.Remove(a_guid);
-            }
-            m_store.Fire(ATTConfigObject.PBX, a_guid, ATTConfigChangeReason.Remove, l_deleted);
+            m_store.DeleteObject(a_guid, m_store.m_pbxs, ATTConfigObject.PBX, "PBX");
         }
 
         /// <summary>
@@ -234,11 +197,11 @@ namespace CALBEREL.Atlas.Telephony.Config
         }
 
         /// <summary>
-        /// Stamps the PBX and gives new line settings (empty Guid) their own Guid.
+        /// Trims the host and gives new line settings (empty Guid) their own Guid; runs after the
+        /// store stamped the PBX.
         /// </summary>
         private static void Prepare(ATTPBXObjectSerial a_pbx)
         {
-            a_pbx.ModifyTimeStamp = DateTime.Now;
             a_pbx.HostIPAddress = (a_pbx.HostIPAddress ?? string.Empty).Trim();
             foreach (ATTVarConfigObjectSerial l_setting in a_pbx.PBXLineVarConfig)
             {
@@ -304,15 +267,7 @@ namespace CALBEREL.Atlas.Telephony.Config
         /// </summary>
         public Hashtable QueryTypes()
         {
-            Hashtable l_types = new Hashtable();
-            lock (m_store.m_sync)
-            {
-                foreach (ATTPBXObjectSerial l_pbx in m_store.m_pbxs.Values)
-                {
-                    l_types.Add(l_pbx.Guid, l_pbx.PBXType);
-                }
-            }
-            return l_types;
+            return m_store.MapObjects(m_store.m_pbxs, p => p.PBXType);
         }
 
         /// <summary>
@@ -320,15 +275,7 @@ namespace CALBEREL.Atlas.Telephony.Config
         /// </summary>
         public Hashtable QueryNames()
         {
-            Hashtable l_names = new Hashtable();
-            lock (m_store.m_sync)
-            {
-                foreach (ATTPBXObjectSerial l_pbx in m_store.m_pbxs.Values)
-                {
-                    l_names.Add(l_pbx.Guid, l_pbx.Name);
-                }
-            }
-            return l_names;
+            return m_store.MapObjects(m_store.m_pbxs, p => p.Name);
         }
 
         /// <summary>

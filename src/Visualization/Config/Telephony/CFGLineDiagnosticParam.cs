@@ -18,17 +18,10 @@ namespace CALBEREL.Atlas.Visualization.Config.Telephony
         public string LineAddressTrk { get; set; }
         /// <summary>Extension (DID).</summary>
         public string LineAddressCmp { get; set; }
-        /// <summary>
-        /// Complete call number as the line address shows it: trunk address and extension joined by "-", by a
-        /// blank after a mobile trunk (ending in the area code's parenthesis), e.g. "+49 (89) 1234-100".
-        /// </summary>
+        /// <summary>Complete call number as the line address shows it (see JoinCallNumber).</summary>
         public string CallNumberComplete
         {
-            get
-            {
-                string l_trk = LineAddressTrk ?? string.Empty, l_cmp = LineAddressCmp ?? string.Empty;
-                return l_trk.Length == 0 || l_cmp.Length == 0 ? l_trk + l_cmp : l_trk + (l_trk.EndsWith(")") ? " " : "-") + l_cmp;
-            }
+            get { return JoinCallNumber(LineAddressTrk, LineAddressCmp); }
         }
         /// <summary>State description.</summary>
         public string StatusDescription { get; set; }
@@ -40,5 +33,15 @@ namespace CALBEREL.Atlas.Visualization.Config.Telephony
         public bool TestLine { get; set; }
         /// <summary>True while a reopen or test runs.</summary>
         public bool ActionRunning { get; set; }
+
+        /// <summary>
+        /// Complete call number as the line address shows it: trunk address and extension joined by "-", by a
+        /// blank after a mobile trunk (ending in the area code's parenthesis), e.g. "+49 (89) 1234-100".
+        /// </summary>
+        internal static string JoinCallNumber(string a_lineAddressTrk, string a_lineAddressCmp)
+        {
+            string l_trk = a_lineAddressTrk ?? string.Empty, l_cmp = a_lineAddressCmp ?? string.Empty;
+            return l_trk.Length == 0 || l_cmp.Length == 0 ? l_trk + l_cmp : l_trk + (l_trk.EndsWith(")") ? " " : "-") + l_cmp;
+        }
     }
 }

@@ -20,17 +20,10 @@ namespace CALBEREL.Atlas.Visualization.Config.Telephony
         public string LineAddressTrk { get; set; }
         /// <summary>Extension (DID).</summary>
         public string LineAddressCmp { get; set; }
-        /// <summary>
-        /// Complete call number as the line address shows it: trunk address and extension joined by "-", by a
-        /// blank after a mobile trunk (ending in the area code's parenthesis), e.g. "+49 (89) 1234-100".
-        /// </summary>
+        /// <summary>Complete call number as the line address shows it (see CFGLineDiagnosticParam.JoinCallNumber).</summary>
         public string CallNumberComplete
         {
-            get
-            {
-                string l_trk = LineAddressTrk ?? string.Empty, l_cmp = LineAddressCmp ?? string.Empty;
-                return l_trk.Length == 0 || l_cmp.Length == 0 ? l_trk + l_cmp : l_trk + (l_trk.EndsWith(")") ? " " : "-") + l_cmp;
-            }
+            get { return CFGLineDiagnosticParam.JoinCallNumber(LineAddressTrk, LineAddressCmp); }
         }
         /// <summary>Users of the line (table "UsersOfLine").</summary>
         public DataSet UserOfLine { get; set; }
