@@ -2,12 +2,7 @@ using System;
 using System.Collections;
 using System.Collections.Generic;
 using System.Data;
-using System.Diagnostics;
-using System.IO;
 using System.Linq;
-using System.Threading;
-using System.Xml.Linq;
-using CALBEREL.Atlas.Config;
 using CALBEREL.Atlas.Telephony.Config;
 using CALBEREL.Atlas.Visualization;
 using CALBEREL.Atlas.Visualization.ATVisualServices;
@@ -33,20 +28,6 @@ namespace CALBEREL.Atlas.Tests
             TestHost.Start();
             m_office = PbxTests.New("Office", "PbxType=3 HostIPAddress=127.0.0.1 Port=5060");
             m_branch = PbxTests.New("Branch", "PbxType=3 HostIPAddress=127.0.0.1 Port=5061");
-        }
-
-        /// <summary>Reads the shipped settings with the given values changed.</summary>
-        internal static void Settings(params (string, string)[] a_values)
-        {
-            XDocument l_doc = XDocument.Load(Path.Combine(AppContext.BaseDirectory, ATConfigFile.FileName));
-            foreach ((string l_name, string l_value) in a_values)
-            {
-                l_doc.Root.Elements("Setting").Single(e => (string)e.Attribute("name") == l_name).SetAttributeValue("value", l_value);
-            }
-            string l_path = Path.Combine(Path.GetTempPath(), "Atlas.LineTests." + Guid.NewGuid() + ".xml");
-            l_doc.Save(l_path);
-            ATConfigFile.Load(l_path);
-            File.Delete(l_path);
         }
 
         internal static List<ATTPBXLineObjectSerial> Lines()
@@ -104,14 +85,10 @@ namespace CALBEREL.Atlas.Tests
             var l_manager = (ATVisualActionManager)ConfigVisTelephonyServices.GetObject(cContainer);
             Func<bool> l_hidden = () => l_manager.Actions.First(a => a.ActionID == "LineContainer.ActionIdDeleteAll").GetActionInfo(null, null, null).Properties.ContainsKey("Hidden");
             Assert.True(l_hidden());
-            Settings(("EnableDeleteAllLines", "true"));
+            TestHost.Settings(("EnableDeleteAllLines", "true"));
             Assert.False(l_hidden());
             Assert.Equal(EnActionResult.Ok, TestHost.Exec(cContainer, "LineContainer.ActionIdDeleteAll", null, null, null).Result);
-            Stopwatch l_watch = Stopwatch.StartNew();
-            while (Lines().Count > 1 && l_watch.ElapsedMilliseconds < 5000)
-            {
-                Thread.Sleep(10);
-            }
+            TestHost.WaitUntil(() => Lines().Count == 1);
             Assert.Equal(CALBEREL.Atlas.Config.Base.Telephony.ConferencingLine.Guid, Lines().Single().Guid);
         }
 

@@ -2,7 +2,6 @@ using System;
 using System.Collections.Generic;
 using System.Data;
 using System.Linq;
-using System.Net;
 using System.Net.Sockets;
 using System.Reflection;
 using CALBEREL.Atlas.Telephony.Config;
@@ -94,14 +93,6 @@ namespace CALBEREL.Atlas.Tests
         {
             var l_certs = (List<TMXPCertItem>)typeof(ATTMXPSettingsManager).GetField("m_certs", BindingFlags.Instance | BindingFlags.NonPublic).GetValue(Mxp);
             l_certs.ForEach(a_change);
-        }
-
-        /// <summary>A port on loopback that takes connections (listener) or, once stopped, refuses them.</summary>
-        private static TcpListener Listen()
-        {
-            var l_listener = new TcpListener(IPAddress.Loopback, 0);
-            l_listener.Start();
-            return l_listener;
         }
 
         [Fact]
@@ -196,8 +187,8 @@ namespace CALBEREL.Atlas.Tests
         [InlineData(false, false, EnActionResult.Ok)]
         public void CertServerVersionThroughGeneralOrExplicitProxy(bool a_override, bool a_reachable, EnActionResult a_expected)
         {
-            TcpListener l_proxy = Listen();
-            int l_port = ((IPEndPoint)l_proxy.LocalEndpoint).Port;
+            TcpListener l_proxy = TestHost.Listen();
+            int l_port = TestHost.Port(l_proxy);
             if (!a_reachable)
             {
                 l_proxy.Stop();
@@ -323,8 +314,8 @@ namespace CALBEREL.Atlas.Tests
         [InlineData(false)]
         public void CheckProxyAsksTheEdgeServer(bool a_reachable)
         {
-            TcpListener l_proxy = Listen();
-            int l_port = ((IPEndPoint)l_proxy.LocalEndpoint).Port;
+            TcpListener l_proxy = TestHost.Listen();
+            int l_port = TestHost.Port(l_proxy);
             if (!a_reachable)
             {
                 l_proxy.Stop();

@@ -22,12 +22,11 @@ namespace CALBEREL.Atlas.Tests
         private const string cConfSettings = "Conferencing.Settings.ActionConferencingSettings ";
         private const string cConfDiagnostic = "Conferencing.Settings.ActionConferencingDiagnostic ";
 
-        private readonly TcpListener m_listener = new TcpListener(IPAddress.Loopback, 0);
+        private readonly TcpListener m_listener = TestHost.Listen();
 
         public NetworkTests()
         {
             TestHost.Start();
-            m_listener.Start();
         }
 
         public void Dispose()
@@ -37,14 +36,13 @@ namespace CALBEREL.Atlas.Tests
 
         private int OpenPort
         {
-            get { return ((IPEndPoint)m_listener.LocalEndpoint).Port; }
+            get { return TestHost.Port(m_listener); }
         }
 
         private static int ClosedPort()
         {
-            var l_listener = new TcpListener(IPAddress.Loopback, 0);
-            l_listener.Start();
-            int l_port = ((IPEndPoint)l_listener.LocalEndpoint).Port;
+            TcpListener l_listener = TestHost.Listen();
+            int l_port = TestHost.Port(l_listener);
             l_listener.Stop();
             return l_port;
         }

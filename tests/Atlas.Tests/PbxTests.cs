@@ -2,7 +2,6 @@ using System;
 using System.Collections.Generic;
 using System.Data;
 using System.Linq;
-using System.Net;
 using System.Net.Sockets;
 using System.Reflection;
 using CALBEREL.Atlas.Telephony.Config;
@@ -30,7 +29,7 @@ namespace CALBEREL.Atlas.Tests
         public PbxTests()
         {
             TestHost.Start();
-            LineTests.Settings(("PbxStandInStepMilliseconds", "20"));
+            TestHost.Settings(("PbxStandInStepMilliseconds", "20"));
         }
 
         internal static IATTConfigManager Store
@@ -61,9 +60,8 @@ namespace CALBEREL.Atlas.Tests
         /// <summary>A loopback port: listened on when a_listener is kept, else closed.</summary>
         private static int Port(out TcpListener a_listener)
         {
-            a_listener = new TcpListener(IPAddress.Loopback, 0);
-            a_listener.Start();
-            return ((IPEndPoint)a_listener.LocalEndpoint).Port;
+            a_listener = TestHost.Listen();
+            return TestHost.Port(a_listener);
         }
 
         private static CFGPBXParam Property(ATGuid a_pbx)

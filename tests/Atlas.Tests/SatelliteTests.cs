@@ -1,14 +1,11 @@
 using System;
 using System.Collections;
 using System.Collections.Generic;
-using System.Diagnostics;
 using System.IO;
 using System.IO.Compression;
 using System.Linq;
 using System.Reflection;
-using System.Threading;
 using System.Threading.Tasks;
-using CALBEREL.Atlas.Config;
 using CALBEREL.Atlas.Config.Telephony.Visualisation;
 using CALBEREL.Atlas.Loader;
 using CALBEREL.Atlas.Satellite;
@@ -28,26 +25,13 @@ namespace CALBEREL.Atlas.Tests
         private const string cContainer = "ActionManager.Satellite.Container";
         private const string cManager = "ActionManager.Satellite";
 
-        /// <summary>
-        /// The shipped settings with quicker satellite state moves.
-        /// </summary>
-        private static readonly string s_settings = WriteSettings();
-
         public SatelliteTests()
         {
             TestHost.Start();
-            ATConfigFile.Load(s_settings);
+            TestHost.Settings(("SatelliteStepMilliseconds", "20"));
             var l_satellites = new SatelliteManagerStandIn();
             Base.Satellite.SatelliteManager = l_satellites;
             ATLoaderServices.Register("SatelliteManagement", "SatelliteManagementManager", l_satellites);
-        }
-
-        private static string WriteSettings()
-        {
-            string l_path = Path.Combine(AppContext.BaseDirectory, "SatelliteTests.settings.xml");
-            File.WriteAllText(l_path, File.ReadAllText(Path.Combine(AppContext.BaseDirectory, ATConfigFile.FileName))
-                .Replace("\"SatelliteStepMilliseconds\" value=\"100\"", "\"SatelliteStepMilliseconds\" value=\"20\""));
-            return l_path;
         }
 
         private static ISatelliteManager Satellites => Base.Satellite.SatelliteManager;
@@ -79,12 +63,7 @@ namespace CALBEREL.Atlas.Tests
 
         private static void WaitFor(string a_guid, States a_state)
         {
-            var l_watch = Stopwatch.StartNew();
-            while (Satellites.GetSatelliteInfo(new ATGuid(a_guid)).State != a_state)
-            {
-                Assert.True(l_watch.ElapsedMilliseconds < 5000, $"satellite not {a_state} in time");
-                Thread.Sleep(10);
-            }
+            Assert.True(TestHost.WaitUntil(() => Satellites.GetSatelliteInfo(new ATGuid(a_guid)).State == a_state), $"satellite not {a_state} in time");
         }
 
         private static IATVisualActionResult Exec(string a_action, string a_object, IATVisualParamObject a_param = null)
@@ -188,11 +167,7 @@ namespace CALBEREL.Atlas.Tests
             string l_sat = Add("Sat1", "127.0.0.1");
             Assert.Equal(EnActionResult.Ok, Exec("Satellite.ActionIdUnassign", l_sat).Result);
             Assert.Equal(EnActionResult.Error, Exec("Satellite.ActionIdUnassign", Guid.NewGuid().ToString()).Result);
-            var l_watch = Stopwatch.StartNew();
-            while (Satellites.HasSatellite(new ATGuid(l_sat)) && l_watch.ElapsedMilliseconds < 5000)
-            {
-                Thread.Sleep(10);
-            }
+            TestHost.WaitUntil(() => !Satellites.HasSatellite(new ATGuid(l_sat)));
             Assert.Equal(EnActionResult.Error, Exec("Satellite.ActionIdSatelliteExists", l_sat).Result);
         }
 

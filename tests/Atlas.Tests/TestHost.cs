@@ -1,6 +1,12 @@
 using System;
+using System.Diagnostics;
 using System.IO;
 using System.Linq;
+using System.Net;
+using System.Net.Sockets;
+using System.Threading;
+using System.Xml.Linq;
+using CALBEREL.Atlas.Config;
 using CALBEREL.Atlas.Loader;
 using CALBEREL.Atlas.StunTurn;
 using CALBEREL.Atlas.Telephony.Config;
@@ -26,6 +32,57 @@ namespace CALBEREL.Atlas.Tests
             ATTConfigStore.Instance.Reset();
             ATTMXPSettingsManager.Instance.Clear();
             ATStunTurnSettingsManager.Instance.Clear();
+        }
+
+        /// <summary>
+        /// Reads the shipped settings with the given values changed.
+        /// </summary>
+        public static void Settings(params (string, string)[] a_values)
+        {
+            XDocument l_doc = XDocument.Load(Path.Combine(AppContext.BaseDirectory, ATConfigFile.FileName));
+            foreach ((string l_name, string l_value) in a_values)
+            {
+                l_doc.Root.Elements("Setting").Single(e => (string)e.Attribute("name") == l_name).SetAttributeValue("value", l_value);
+            }
+            string l_path = Path.Combine(Path.GetTempPath(), "Atlas.Tests." + Guid.NewGuid() + ".xml");
+            l_doc.Save(l_path);
+            ATConfigFile.Load(l_path);
+            File.Delete(l_path);
+        }
+
+        /// <summary>
+        /// Waits at most five seconds for a condition; tells whether it came true.
+        /// </summary>
+        public static bool WaitUntil(Func<bool> a_done)
+        {
+            Stopwatch l_watch = Stopwatch.StartNew();
+            while (!a_done())
+            {
+                if (l_watch.ElapsedMilliseconds >= 5000)
+                {
+                    return false;
+                }
+                Thread.Sleep(10);
+            }
+            return true;
+        }
+
+        /// <summary>
+        /// A started listener on a free loopback port; once stopped, its port refuses connections.
+        /// </summary>
+        public static TcpListener Listen()
+        {
+            var l_listener = new TcpListener(IPAddress.Loopback, 0);
+            l_listener.Start();
+            return l_listener;
+        }
+
+        /// <summary>
+        /// The port a listener took.
+        /// </summary>
+        public static int Port(TcpListener a_listener)
+        {
+            return ((IPEndPoint)a_listener.LocalEndpoint).Port;
         }
 
         /// <summary>
