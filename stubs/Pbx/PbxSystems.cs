@@ -11,8 +11,11 @@ using System.Threading;
 using System.Threading.Tasks;
 using CALBEREL.Atlas.Config;
 using CALBEREL.Atlas.Net;
+using CALBEREL.Atlas.Satellite;
+using CALBEREL.Atlas.Satellite.StateMachine;
 using CALBEREL.Atlas.StunTurn;
 using CALBEREL.Atlas.Telephony.Config;
+using CALBEREL.Atlas.Telephony.Config.ATTConfigPBX;
 
 namespace CALBEREL.Atlas.Stubs.Pbx
 {
@@ -70,11 +73,13 @@ namespace CALBEREL.Atlas.Stubs.Pbx
 
         /// <summary>
         /// State of a PBX: Stopped when deactivated or its service was stopped, Stopping/Starting during a restart,
-        /// Offline after a failed connection test, else Started. State changes go to the PBX's log.
+        /// Offline after a failed connection test or while it cannot be reached (see IsUnreachable), else Started.
+        /// State changes go to the PBX's log.
         /// </summary>
         public ATTPBXState GetPBXState(ATTPBXObjectSerial a_pbx)
         {
             ATTPBXState l_state;
+            bool l_unreachable = a_pbx.Enabled && IsUnreachable(a_pbx);
             lock (m_lock)
             {
                 Runtime l_rt = Get(a_pbx.Guid);
@@ -90,7 +95,7 @@ namespace CALBEREL.Atlas.Stubs.Pbx
                 {
                     l_state = ATTPBXState.Stopped;
                 }
-                else if (l_rt.ConnectionOk == false)
+                else if (l_rt.ConnectionOk == false || l_unreachable)
                 {
                     l_state = ATTPBXState.Offline;
                 }
@@ -106,6 +111,22 @@ namespace CALBEREL.Atlas.Stubs.Pbx
                 }
             }
             return l_state;
+        }
+
+        /// <summary>
+        /// True for a mobile PBX whose host and port take no TCP connection, and for a softswitch on a satellite that
+        /// is not Running (or no longer exists).
+        /// </summary>
+        private static bool IsUnreachable(ATTPBXObjectSerial a_pbx)
+        {
+            if (a_pbx.PBXType == ATTPBXType.Mobile)
+            {
+                return !string.IsNullOrWhiteSpace(a_pbx.HostIPAddress) && a_pbx.Port > 0 && !TcpProbe.CanConnect(a_pbx.HostIPAddress, a_pbx.Port);
+            }
+            ISatelliteManager l_satellites = CALBEREL.Atlas.Config.Base.Satellite.SatelliteManager;
+            ATGuid l_satellite = a_pbx.PBXType == ATTPBXType.FreeSwitch ? new FreeSwitch(a_pbx).SatelliteID : ATGuid.Empty;
+            return !l_satellite.IsEmptyGuid && l_satellites != null
+                && !(l_satellites.HasSatellite(l_satellite) && l_satellites.GetSatelliteInfo(l_satellite).State == States.Running);
         }
 
         /// <summary>

@@ -157,6 +157,17 @@ namespace CALBEREL.Atlas.Tests
         }
 
         [Fact]
+        public void ListLinesFollowsTheDialParamOfThePbx()
+        {
+            NewLine("Reception", "10", m_office);
+            ATGuid l_dialParam = PbxTests.DialParam();
+            Assert.Contains("result: Ok", TestHost.Shell($"exec {PbxTests.cPbx} PBX.ActionIdProperty - {m_office} DialParam={l_dialParam}"));
+            Assert.Contains("LineAddress = +49 (89) 1234-10", TestHost.Shell("list lines Reception"));
+            Assert.Contains("result: Ok", TestHost.Shell($"exec {PbxTests.cPbx} PBX.ActionIdRemoveEntry - {m_office}"));
+            Assert.Matches(@"LineAddress = 10\s", TestHost.Shell("list lines Reception"));
+        }
+
+        [Fact]
         public void ListLinesShowsEachLineWithItsPbxStateAndFilter()
         {
             NewLine("Reception", "10", m_office);

@@ -270,6 +270,23 @@ namespace CALBEREL.Atlas.Tests
         }
 
         [Fact]
+        public void DeletingADialParamLeavesItsPbxRangesAndLinesEditable()
+        {
+            ATGuid l_dialParam = DialParam();
+            ATGuid l_pbx = New("Office", "PbxType=3 HostIPAddress=127.0.0.1 Port=5060 DialParam=" + l_dialParam);
+            AddRange(l_pbx, "100", "100", l_dialParam);
+            Assert.Contains("result: Ok", TestHost.Shell($"exec ActionManager.TelConfig.PBXLineContainer Line.ActionIdNew - - m_name=Reception m_addressDID=201 m_pbxGuid={l_pbx} m_dialParamGuid={l_dialParam}"));
+            ATGuid l_line = LineTests.Lines().Single(l => l.Name == "Reception").Guid;
+            Assert.Contains("result: Ok", TestHost.Shell($"exec ActionManager.TelConfig.DialParam DialParam.ActionIDRemoveEntry - {l_dialParam}"));
+
+            Assert.Contains("result: Ok", TestHost.Shell($"exec {cPbx} {cProperty} - {l_pbx} Port=2001"));
+            Assert.Equal((2001, ATGuid.Empty), (Stored(l_pbx).Port, Stored(l_pbx).DialParamGuid));
+            Assert.Contains("result: Ok", TestHost.Shell($"exec ActionManager.TelConfig.PBXLine Line.ActionIdProperty - {l_line} m_name=Front"));
+            Assert.Contains("1 lines created", LineCreation(l_pbx, CFGPBXLineCreation.enAction.eCreate).StatusDescription);
+            Assert.All(LineTests.Lines().Where(l => l.PBXGuid == l_pbx), l => Assert.Equal(ATGuid.Empty, l.DialParamGuid));
+        }
+
+        [Fact]
         public void ConnectivityTestsTheConfiguredHostAndPort()
         {
             int l_port = Port(out TcpListener l_listener);

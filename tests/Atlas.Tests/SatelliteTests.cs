@@ -215,6 +215,23 @@ namespace CALBEREL.Atlas.Tests
         }
 
         [Fact]
+        public void WarningsFlagAnUnreachableMobilePbxAndASoftswitchOnAStoppedSatellite()
+        {
+            Func<CFGPBXWarningsParam> l_warnings = () => (CFGPBXWarningsParam)TestHost.Exec("ActionManager.TelConfig.PBXContainer", "PBX.ActionIdWarnings", null, null, null).Param;
+            var l_listener = TestHost.Listen();
+            PbxTests.New("Mobile1", "HostIPAddress=127.0.0.1 MXPConnectionOverServer=true Port=" + TestHost.Port(l_listener), "Mobile");
+            string l_sat = Add("Sat1", "127.0.0.1");
+            SetFreeSwitchSatellite(l_sat);
+            Assert.Equal((false, false), (l_warnings().MobileWarningsExist, l_warnings().FreeSwitchWarningsExist));
+
+            l_listener.Stop();
+            Exec("Satellite.ActionIdStop", l_sat);
+            WaitFor(l_sat, States.Stopped);
+            Assert.Equal((true, true), (l_warnings().MobileWarningsExist, l_warnings().FreeSwitchWarningsExist));
+            Assert.Contains("State: Offline", TestHost.Shell("list pbxs Mobile1"));
+        }
+
+        [Fact]
         public void LogFilesOfOneSatelliteAndOfAll()
         {
             string l_sat = Add("Sat1", "127.0.0.1", false);

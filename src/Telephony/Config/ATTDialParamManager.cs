@@ -54,11 +54,24 @@ namespace CALBEREL.Atlas.Telephony.Config
         }
 
         /// <summary>
-        /// Deletes a dial param. PBXs and lines that use it show no dial param afterwards.
+        /// Deletes a dial param. PBXs, their number ranges and lines that use it have no dial param afterwards.
         /// </summary>
         public void Delete(ATGuid a_guid)
         {
-            m_store.DeleteObject(a_guid, m_store.m_dialParams, ATTConfigObject.DialParam, "dial param");
+            m_store.DeleteObject(a_guid, m_store.m_dialParams, ATTConfigObject.DialParam, "dial param", ClearReferences);
+        }
+
+        private void ClearReferences(ATGuid a_guid)
+        {
+            lock (m_store.m_sync)
+            {
+                foreach (ATTPBXObjectSerial l_pbx in m_store.m_pbxs.Values)
+                {
+                    l_pbx.DialParamGuid = l_pbx.DialParamGuid.Equals(a_guid) ? ATGuid.Empty : l_pbx.DialParamGuid;
+                    l_pbx.PBXLineCreateInfo.Where(r => r.DialParamGuid.Equals(a_guid)).ToList().ForEach(r => r.DialParamGuid = ATGuid.Empty);
+                }
+                m_store.m_lines.Values.Where(l => l.DialParamGuid.Equals(a_guid)).ToList().ForEach(l => l.DialParamGuid = ATGuid.Empty);
+            }
         }
 
         /// <summary>

@@ -1715,7 +1715,9 @@ namespace CALBEREL.Atlas.Visualization.Config.Telephony
                     }
                 case ATTConfigObject.PBX:
                     {
+                        // Lines without a dial param of their own take the PBX's, so their addresses are reloaded too.
                         ConfigVisTelephonyServices.RefreshPBXLookUp();
+                        ConfigVisTelephonyServices.RefreshAdressLineLookUp("");
                         break;
                     }
                 case ATTConfigObject.PBXLine:
