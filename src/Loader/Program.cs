@@ -242,7 +242,8 @@ namespace CALBEREL.Atlas.Loader
 
         /// <summary>
         /// Sets NAME on an object: dotted for nested objects, list items by index (the count adds one),
-        /// dictionary entries by key, NAME/TABLE/ROW/COLUMN for a DataSet cell.
+        /// dictionary entries by key (a GUID key of an empty untyped dictionary is an ATGuid),
+        /// NAME/TABLE/ROW/COLUMN for a DataSet cell; a value @CLASS is a new object of that class.
         /// </summary>
         public static void Set(object a_target, string a_name, string a_value)
         {
@@ -272,7 +273,7 @@ namespace CALBEREL.Atlas.Loader
                 l_table.Rows[l_row][l_column] = a_value.Length == 0 && l_column.DataType != typeof(string) ? DBNull.Value : Convert(a_value, l_column.DataType);
                 return;
             }
-            SetMember(l_owner, l_path[^1], Convert(a_value, l_type));
+            SetMember(l_owner, l_path[^1], a_value.StartsWith("@") && l_type != typeof(string) ? Create(FindType(a_value.Substring(1))) : Convert(a_value, l_type));
         }
 
         private static object Member(object a_owner, string a_name, out Type a_type)
@@ -313,7 +314,7 @@ namespace CALBEREL.Atlas.Loader
         {
             Type[] l_args = a_dict.GetType().GetGenericArguments();
             object l_any = a_dict.Keys.Cast<object>().FirstOrDefault();
-            return l_args.Length == 2 ? Convert(a_key, l_args[0]) : a_dict.Keys.Cast<object>().FirstOrDefault(k => k.ToString() == a_key) ?? (l_any == null ? a_key : Convert(a_key, l_any.GetType()));
+            return l_args.Length == 2 ? Convert(a_key, l_args[0]) : a_dict.Keys.Cast<object>().FirstOrDefault(k => k.ToString() == a_key) ?? (l_any == null ? (ATGuid.IsValidGuid(a_key) ? new ATGuid(a_key) : a_key) : Convert(a_key, l_any.GetType()));
         }
 
         private static void SetMember(object a_owner, string a_name, object a_value)

@@ -108,15 +108,9 @@ namespace CALBEREL.Atlas.Tests
         [Fact]
         public void VirtualLinesAddTwoChangeOneRemoveOneAndShowProperty()
         {
-            var l_param = new CFGVirtualLineCollectionParam(new ListDictionary(), false);
-            foreach (CFGVirtualLineParm l_new in new[] { NewLine(0, s_anna), NewLine(1, s_anna) })
-            {
-                l_param.VirtualLines[l_new.Guid] = l_new;
-            }
-            Assert.Equal(EnActionResult.Ok, Modify(s_anna, l_param).Result);
-            Assert.Equal(new[] { "Berg, Anna", "Berg, Anna (2)" }, GetLines(s_anna).VirtualLines.Values.Cast<CFGVirtualLineParm>().OrderBy(l => l.ChildIndex).Select(l => l.Name));
+            CFGVirtualLineCollectionParam l_param = AddTwoLines();
+            Assert.Equal(new[] { "Berg, Anna", "Berg, Anna (2)" }, l_param.VirtualLines.Values.Cast<CFGVirtualLineParm>().OrderBy(l => l.ChildIndex).Select(l => l.Name));
 
-            l_param = GetLines(s_anna);
             CFGVirtualLineParm[] l_lines = l_param.VirtualLines.Values.Cast<CFGVirtualLineParm>().OrderBy(l => l.ChildIndex).ToArray();
             l_lines[0].Name = "Hotline";
             l_param.VirtualLines.Remove(l_lines[1].Guid);
@@ -127,6 +121,43 @@ namespace CALBEREL.Atlas.Tests
             var l_shown = TestHost.Param<CFGVirtualLineParm>(cVLine, "VirtualLine.ActionVirtualLineProperty", null, l_left.Guid.ToString());
             Assert.Equal(("Hotline", 0, s_anna), (l_shown.Name, l_shown.ChildIndex, l_shown.LineOwnerGuid));
             Assert.DoesNotContain(GetLines(s_tom).VirtualLines.Values.Cast<CFGVirtualLineParm>(), l => !l.Guid.IsEmptyGuid);
+        }
+
+        /// <summary>Saves two new lines of Anna's (positions 0 and 1); gives the collection as shown afterwards.</summary>
+        private static CFGVirtualLineCollectionParam AddTwoLines(bool a_syncUserNumber = false)
+        {
+            var l_param = new CFGVirtualLineCollectionParam(new ListDictionary(), false) { SyncUserNumber = a_syncUserNumber };
+            foreach (CFGVirtualLineParm l_new in new[] { NewLine(0, s_anna), NewLine(1, s_anna) })
+            {
+                l_param.VirtualLines[l_new.Guid] = l_new;
+            }
+            Assert.Equal(EnActionResult.Ok, Modify(s_anna, l_param).Result);
+            return GetLines(s_anna);
+        }
+
+        [Fact]
+        public void VirtualLinesKeepNumberSync()
+        {
+            Assert.True(AddTwoLines(true).SyncUserNumber);
+        }
+
+        [Fact]
+        public void VirtualLinesSwapPositionsInOneSave()
+        {
+            CFGVirtualLineCollectionParam l_param = AddTwoLines();
+            CFGVirtualLineParm[] l_lines = l_param.VirtualLines.Values.Cast<CFGVirtualLineParm>().OrderBy(l => l.ChildIndex).ToArray();
+            (l_lines[0].ChildIndex, l_lines[1].ChildIndex) = (1, 0);
+            Assert.Equal(EnActionResult.Ok, Modify(s_anna, l_param).Result);
+            Assert.Equal(new[] { "Berg, Anna (2)", "Berg, Anna" }, GetLines(s_anna).VirtualLines.Values.Cast<CFGVirtualLineParm>().OrderBy(l => l.ChildIndex).Select(l => l.Name));
+        }
+
+        [Fact]
+        public void NewVirtualLineWithoutNameGetsAGeneratedName()
+        {
+            AddTwoLines();
+            ATGuid l_added = ATGuid.NewGuid();
+            Assert.Contains("result: Ok", TestHost.Shell($"exec {cVLine} VirtualLine.ActionVirtualLineModify - {s_anna} VirtualLines.{l_added}.Guid={l_added} VirtualLines.{l_added}.ChildIndex=2 VirtualLines.{l_added}.LineOwnerGuid={s_anna}"));
+            Assert.Contains("Name = Berg, Anna (3)", TestHost.Shell($"param {cVLine} VirtualLine.ActionGetVirtualLines - {s_anna}"));
         }
 
         [Fact]

@@ -16,7 +16,7 @@ namespace CALBEREL.Atlas.Telephony.Config
         BasetypeIsVirtual = 0x10,
         ConferenceLine = 0x20,
         Reset = 0x40,
-        SyncUserNumber = 0x80,
+        SyncUserNumber = AppSpecific1,
     }
 
     /// <summary>

@@ -54,7 +54,8 @@ namespace CALBEREL.Atlas.Telephony.Config
         }
 
         /// <summary>
-        /// Removes the given lines first, then creates (empty Guid) or updates the given ones.
+        /// Removes the given lines first, then creates (empty Guid) or updates the given ones; a
+        /// position is checked against the owner's lines as they are after the whole batch.
         /// Never throws: each item gives the stored line copy, the removed Guid or its Exception.
         /// </summary>
         public ArrayList MultiUpdate(ArrayList a_updates, ATGuidCollection a_removals)
@@ -72,11 +73,12 @@ namespace CALBEREL.Atlas.Telephony.Config
             }
             if (a_updates != null)
             {
+                List<ATTVirtualLineObjectSerial> l_batch = a_updates.OfType<ATTVirtualLineObjectSerial>().ToList();
                 foreach (object l_item in a_updates)
                 {
                     try
                     {
-                        l_results.Add(Store(l_item as ATTVirtualLineObjectSerial));
+                        l_results.Add(Store(l_item as ATTVirtualLineObjectSerial, l_batch));
                     }
                     catch (Exception l_ex)
                     {
@@ -87,7 +89,7 @@ namespace CALBEREL.Atlas.Telephony.Config
             return l_results;
         }
 
-        private ATTVirtualLineObjectSerial Store(ATTVirtualLineObjectSerial a_line)
+        private ATTVirtualLineObjectSerial Store(ATTVirtualLineObjectSerial a_line, List<ATTVirtualLineObjectSerial> a_batch)
         {
             if (a_line == null)
             {
@@ -108,7 +110,8 @@ namespace CALBEREL.Atlas.Telephony.Config
                 {
                     throw new ATTConfigException("The position of the virtual line " + l_stored.Name + " must not be negative.");
                 }
-                if (m_store.m_virtualLines.Values.Any(v => !v.Guid.Equals(l_stored.Guid) && v.ParentGuid.Equals(l_stored.ParentGuid) && v.ChildIndex == l_stored.ChildIndex))
+                IEnumerable<ATTVirtualLineObjectSerial> l_after = m_store.m_virtualLines.Values.Where(v => !a_batch.Any(b => b.Guid.Equals(v.Guid))).Concat(a_batch.Where(b => b != a_line));
+                if (l_after.Any(v => v.ParentGuid.Equals(l_stored.ParentGuid) && v.ChildIndex == l_stored.ChildIndex))
                 {
                     throw new ATTConfigException("The owner already has a virtual line at position " + l_stored.ChildIndex + ".");
                 }

@@ -20,12 +20,12 @@ namespace CALBEREL.Atlas.Visualization.Config.Telephony
             FixAndLoggedOnUser
         }
 
-        private string m_name;
+        private string m_name = string.Empty;
         private bool m_assignedUserAfterLogout;
         private bool m_displayInTeamAssistent;
-        private string m_lineInfo;
+        private string m_lineInfo = string.Empty;
         private int m_virtualLineOwnerOpenMode;
-        private string m_realLineName;
+        private string m_realLineName = string.Empty;
 
         /// <summary>Line of the packed type: child index plus 1000000 for an any-device line or 2000000 for a conference line.</summary>
         public CFGVirtualLineParm(int a_packedType)
