@@ -244,6 +244,17 @@ namespace CALBEREL.Atlas.Tests
             Assert.Equal("30", Config.Base.Telephony.ConferencingLine.VarConfig["ConferenceModeratorTimeout"]);
         }
 
+        [Fact]
+        public void RefusedConferencingSaveLeavesTheSettingsAsTheyWere()
+        {
+            string l_save = $"exec {cConferencing} \"{cConfSettings}\" - - ";
+            Assert.Contains("result: Ok", TestHost.Shell(l_save + "ConferenceAutoAuthEnabled=true ConferencePinLength=6"));
+            Assert.Contains("result: Error", TestHost.Shell(l_save + "ExtendedSettings/ExtendedSettings/0/Name=ConferenceLanguage ExtendedSettings/ExtendedSettings/1/Name=ConferenceLanguage"));
+            Assert.Contains("result: Ok", TestHost.Shell(l_save + "ConferencingEnabled=true"));
+            CFGConferencingSettings l_back = TestHost.Param<CFGConferencingSettings>(cConferencing, cConfSettings, null, null);
+            Assert.Equal((true, 6), (l_back.ConferenceAutoAuthEnabled, l_back.ConferencePinLength));
+        }
+
         [Theory]
         [InlineData(true, false, "-1")]
         [InlineData(false, true, "0")]

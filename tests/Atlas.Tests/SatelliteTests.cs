@@ -295,6 +295,19 @@ namespace CALBEREL.Atlas.Tests
         }
 
         [Fact]
+        public void LogDownloadsOfTwoSatellitesGetTheirOwnFiles()
+        {
+            string[] l_paths = new[] { Add("Sat1", "127.0.0.1", false), Add("Sat2", "127.0.0.2", false) }.Select(s =>
+            {
+                var l_param = new CFGPBXLogsDownloadLogfiles { GuidPBX = new ATGuid(s), WholeDay = true };
+                Assert.Equal(EnActionResult.Ok, Exec("Satellite.ActionIdDownloadLogFiles", s, l_param).Result);
+                return l_param.DataPath;
+            }).ToArray();
+            Array.ForEach(l_paths, File.Delete);
+            Assert.NotEqual(l_paths[0], l_paths[1]);
+        }
+
+        [Fact]
         public void DeleteActiveRemovesTheNewestFileOfEachComponent()
         {
             string l_sat = Add("Sat1", "127.0.0.1");

@@ -17,9 +17,16 @@ namespace CALBEREL.Atlas.Config.Base
         /// </summary>
         public static ATGuid FreeSwitchGuid { get; set; }
 
+        private static ATTPBXLineObjectSerial s_conferencingLine;
+
         /// <summary>
-        /// The conferencing line, or null when there is none.
+        /// The conferencing line, or null when there is none; each read gives a copy, so a caller's
+        /// changes stay out of what is published.
         /// </summary>
-        public static ATTPBXLineObjectSerial ConferencingLine { get; set; }
+        public static ATTPBXLineObjectSerial ConferencingLine
+        {
+            get { return (ATTPBXLineObjectSerial)s_conferencingLine?.Clone(); }
+            set { s_conferencingLine = value; }
+        }
     }
 }

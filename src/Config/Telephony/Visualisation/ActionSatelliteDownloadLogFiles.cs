@@ -70,9 +70,9 @@ namespace CALBEREL.Atlas.Config.Telephony.Visualisation
         }
 
         var logsToDownload = componentLogFilesPaths.Where(l => l != null).ToList();
-        // The name carries the time to the second, so two downloads in the same second overwrite
-        // each other.
-        var archivePath = Path.Combine(Path.GetTempPath(), $"XPhoneConnect_SatelliteTrace_{DateTime.Now:yyyy_MM_dd_HH_mm_ss}.zip");
+        // The name carries the time to the second and a unique suffix, so each download has its
+        // own file.
+        var archivePath = Path.Combine(Path.GetTempPath(), $"XPhoneConnect_SatelliteTrace_{DateTime.Now:yyyy_MM_dd_HH_mm_ss}_{Guid.NewGuid():N}.zip");
 
         using (var zipToSave = new FileStream(archivePath, FileMode.Create))
         using (var archive = new ZipArchive(zipToSave, ZipArchiveMode.Create, true))

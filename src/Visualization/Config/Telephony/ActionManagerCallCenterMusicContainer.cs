@@ -22,7 +22,7 @@ namespace CALBEREL.Atlas.Visualization.Config.Telephony
       get { return instance; }
     }
     
-    public static string ObjectName { get { return "ActionManager.CallCenter.Group.Container"; } }
+    public static string ObjectName { get { return "ActionManager.CallCenter.Music.Container"; } }
 
     public override string ModuleId
     {
