@@ -130,8 +130,8 @@ namespace CALBEREL.Atlas.Telephony.Config
         private ATGuid m_conferencingLineGuid = ATGuid.Empty;
 
         /// <summary>
-        /// Sets Config.Base.Telephony.ConferencingLine to a copy of the stored conferencing line,
-        /// or null once it is deleted.
+        /// Sets Config.Base.Telephony.ConferencingLine to the stored conferencing line (its readers
+        /// get copies), or null once it is deleted.
         /// </summary>
         internal void PublishConferencingLine()
         {
@@ -139,7 +139,6 @@ namespace CALBEREL.Atlas.Telephony.Config
             lock (m_sync)
             {
                 m_lines.TryGetValue(m_conferencingLineGuid, out l_line);
-                l_line = l_line == null ? null : (ATTPBXLineObjectSerial)l_line.Clone();
             }
             CALBEREL.Atlas.Config.Base.Telephony.ConferencingLine = l_line;
         }

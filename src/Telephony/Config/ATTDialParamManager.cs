@@ -65,12 +65,18 @@ namespace CALBEREL.Atlas.Telephony.Config
         {
             lock (m_store.m_sync)
             {
-                foreach (ATTPBXObjectSerial l_pbx in m_store.m_pbxs.Values)
+                foreach (ATTPBXObjectSerial l_pbx in m_store.m_pbxs.Values.Where(p => p.DialParamGuid.Equals(a_guid)))
                 {
-                    l_pbx.DialParamGuid = l_pbx.DialParamGuid.Equals(a_guid) ? ATGuid.Empty : l_pbx.DialParamGuid;
-                    l_pbx.PBXLineCreateInfo.Where(r => r.DialParamGuid.Equals(a_guid)).ToList().ForEach(r => r.DialParamGuid = ATGuid.Empty);
+                    l_pbx.DialParamGuid = ATGuid.Empty;
                 }
-                m_store.m_lines.Values.Where(l => l.DialParamGuid.Equals(a_guid)).ToList().ForEach(l => l.DialParamGuid = ATGuid.Empty);
+                foreach (ATTPBXLineCreateInfo l_range in m_store.m_pbxs.Values.SelectMany(p => p.PBXLineCreateInfo).Where(r => r.DialParamGuid.Equals(a_guid)))
+                {
+                    l_range.DialParamGuid = ATGuid.Empty;
+                }
+                foreach (ATTPBXLineObjectSerial l_line in m_store.m_lines.Values.Where(l => l.DialParamGuid.Equals(a_guid)))
+                {
+                    l_line.DialParamGuid = ATGuid.Empty;
+                }
             }
         }
 
