@@ -100,6 +100,18 @@ namespace CALBEREL.Atlas.Tests
             Assert.Throws<Xunit.Sdk.ContainsException>(() => New("office", "", "FreeSwitch"));
         }
 
+        [Fact]
+        public void NewSkipsADeletedLineSettingRow()
+        {
+            var l_param = TestHost.Param<CFGPBXParam>("ActionManager.TelConfig.PBXContainerFixnet", "PBX.ActionIdNew", "", cFixnetId);
+            l_param.Name = "Office";
+            l_param.PbxType = 3;
+            l_param.HostIPAddress = "127.0.0.1";
+            l_param.LineParameters.Tables["LineSettings"].Rows[0].Delete();
+            Assert.Equal(EnActionResult.Ok, TestHost.Exec("ActionManager.TelConfig.PBXContainerFixnet", "PBX.ActionIdNew", "", cFixnetId, l_param).Result);
+            Assert.Single(Stored(Store.PBXManager.Query(ATTPBXQueryParam.All, null).Cast<ATTPBXObjectSerial>().Single(p => p.Name == "Office").Guid).PBXLineVarConfig);
+        }
+
         [Theory]
         [InlineData("Fixnet", "PbxType=4 AlcatelHost=127.0.0.1 AlcatelPort=2555 AlcatelTerminalHost=th AlcatelTerminalPort=23 AlcatelTerminalUser=tu AlcatelTerminalPwd=tp")]
         [InlineData("Fixnet", "PbxType=5 AvayaHost=127.0.0.1 AvayaPort=4721 AvayaSwitchName=sw AvayaUser=u AvayaPwd=p")]
@@ -124,7 +136,7 @@ namespace CALBEREL.Atlas.Tests
         [Fact]
         public void PropertyEditsTypedFieldsAndExtendedSettingsAndKeepsAMaskedPassword()
         {
-            ATGuid l_pbx = New("Branch", "PbxType=4 AlcatelHost=127.0.0.1 AlcatelPort=2555 AlcatelTerminalUser=adm AlcatelTerminalPwd=secret");
+            ATGuid l_pbx = New("Branch", "PbxType=4 AlcatelHost=127.0.0.1 AlcatelPort=2555 AlcatelTerminalUser=adm AlcatelTerminalPwd=secret AuthenticationRetryCount=3");
             CFGPBXParam l_param = Property(l_pbx);
             Assert.Equal("secret", l_param.AlcatelTerminalPwd);
             l_param.Name = "Branch 2";
@@ -140,6 +152,12 @@ namespace CALBEREL.Atlas.Tests
             Assert.Equal("24", l_stored.VarConfig["TerminalPort"]);
             Assert.Equal("secret", l_stored.VarConfig["TerminalPwd"]);
             Assert.Equal("42", l_stored.VarConfig["MyKey"]);
+
+            // A retry count of 0 removes the stored one.
+            l_param = Property(l_pbx);
+            l_param.AuthenticationRetryCount = 0;
+            Assert.Equal(EnActionResult.Ok, TestHost.Exec(cPbx, cProperty, null, l_pbx.ToString(), l_param).Result);
+            Assert.False(Stored(l_pbx).VarConfig.ContainsKey("AuthenticationRetryCount"));
         }
 
         [Fact]
@@ -305,6 +323,14 @@ namespace CALBEREL.Atlas.Tests
             Assert.Equal(EnActionResult.Error, l_closed.Result);
             Assert.Contains("127.0.0.1:" + l_port + " not reachable", ((CFGConnectivityCheckResult)l_closed.Param).Message);
             Assert.Equal(EnActionResult.Warning, Connectivity(New("Gateway", "", "FreeSwitch")).Result);
+
+            // Nobody signed in: the check is refused.
+            ATGuid l_anonymousPbx = New("Anonymous", "PbxType=3 HostIPAddress=127.0.0.1 Port=" + l_port);
+            CFGPBXParam l_param = Property(l_anonymousPbx);
+            Security.ATAuthenticationServices.SignIn(null);
+            IATVisualActionResult l_anonymous = TestHost.Exec(cTel, "PBX.ActionConnectivity", null, l_anonymousPbx.ToString(), l_param);
+            Assert.Equal(EnActionResult.Error, l_anonymous.Result);
+            Assert.StartsWith("Access denied", ((ATVisualParamObjectError)l_anonymous.Param).Message);
         }
 
         [Fact]

@@ -11,7 +11,7 @@ namespace CALBEREL.Atlas.Config.Telephony
   /// <summary>
   /// ActionPBXConnectivityCheck
   /// </summary>
-  [ATVisualActionType(ActionType = ATVisualActionTypes.EDIT, ActionAuthorizationLevel = ATVisualActionAuthorizationLevels.ANONYM)]
+  [ATVisualActionType(ActionType = ATVisualActionTypes.EDIT, ActionAuthorizationLevel = ATVisualActionAuthorizationLevels.Authorized)]
   internal class ActionPBXConnectivityCheck : Visualisation.ActionPBXSerialization
   {
     public override string ActionID => "PBX.ActionConnectivity";

@@ -17,7 +17,6 @@ namespace CALBEREL.Atlas.Telephony.Config
         QueryByGuid = ByGuid,
         GuidQuery = ByGuid,
         PBXGuid = ByGuid,
-        ID = ByGuid,
         PBXId = ByGuid,
         ConfigObjectProperties = ByGuid,
         CONFIG_PBX_QRY_BY_GUID = ByGuid,

@@ -359,11 +359,13 @@ namespace CALBEREL.Atlas.Config.Telephony.Visualisation
                     UpdateLineSettingRecord(ref varConfig, row["ObjectID"].ToString(), row[4].ToString(), row[5].ToString(), dtLineParameters);
                     configList.Add(varConfig);
                 }
-                else
+                else if (row.Undeleted())
                 {
-                    // Rows that are deleted, or whose ObjectID is the empty GUID, do not create a
-                    // new line entry. Their name, description and parameters go into the first
-                    // entry already in PBXLineVarConfig.
+                    // Deleted rows are skipped. A row whose ObjectID is the empty GUID does not
+                    // create a new line entry: its name, description and parameters go into the
+                    // first entry of PBXLineVarConfig, made with the empty GUID when there is none.
+                    if (configList.Count == 0)
+                        configList.Add(new ATTVarConfigObjectSerial(ATGuid.Empty, DateTime.MinValue));
                     ATTVarConfigObjectSerial varConfig = (ATTVarConfigObjectSerial)configList[0];
                     UpdateLineSettingRecord(ref varConfig, row["ObjectID"].ToString(), row[4].ToString(), row[5].ToString(), dtLineParameters);
                 }
@@ -862,7 +864,8 @@ namespace CALBEREL.Atlas.Config.Telephony.Visualisation
 
         /// <summary>
         /// Nothing changes unless the PBX supports connection tests and already stores a retry
-        /// count. A lower value than the stored one is ignored.
+        /// count. A retry count of 0 removes the stored one; a lower value than the stored one is
+        /// ignored.
         /// </summary>
         internal void UpdateRetryCountModify(ATTPBXObjectSerial a_pbxSerial, CFGPBXParam a_pbxParam)
         {
@@ -875,6 +878,7 @@ namespace CALBEREL.Atlas.Config.Telephony.Visualisation
             if (a_pbxParam.AuthenticationRetryCount == 0)
             {
                 a_pbxSerial.VarConfig.Remove("AuthenticationRetryCount");
+                return;
             }
             else if (a_pbxParam.AuthenticationRetryCount < a_pbxSerial.GetVarConfigInt("AuthenticationRetryCount", 0))
             {

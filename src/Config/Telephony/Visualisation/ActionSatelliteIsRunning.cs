@@ -104,7 +104,7 @@ namespace CALBEREL.Atlas.Config.Telephony.Visualisation
       ATGuid satGuid = ATGuid.Empty;
 
       var atTelephony = new ATTConfigManager(true);
-      var results = atTelephony.PBXManager.Query(ATTPBXQueryParam.ID, a_pbxGuid.ToString());
+      var results = atTelephony.PBXManager.Query(ATTPBXQueryParam.ByGuid, a_pbxGuid.ToString());
       // Throws if the query returns more than one PBX; the caller turns that into an error.
       var item = results.Cast<ATTPBXObjectSerial>().SingleOrDefault();
       if (item != null)

@@ -7,7 +7,7 @@ using CALBEREL.Atlas.Visualization;
 namespace CALBEREL.Atlas.Config.Telephony.Visualisation
 {
     [ATVisualActionLogging(LoggingEnabled = true)]
-    [ATVisualActionType(ActionType = ATVisualActionTypes.Modify, ActionAuthorizationLevel = ATVisualActionAuthorizationLevels.Viewing)]
+    [ATVisualActionType(ActionType = ATVisualActionTypes.Modify, ActionAuthorizationLevel = ATVisualActionAuthorizationLevels.Editor)]
     internal class ActionSatelliteModify : ATVisualAction
     {
         public override string ActionID
