@@ -211,6 +211,9 @@ namespace CALBEREL.Atlas.Tests
 
             Assert.Equal(EnActionResult.Error, TestHost.Exec(cGroups, "CallCenter.Group.Container.ActionIdDeleteMultiple", null, null, new CFGCallCenterMusic()).Result);
             Assert.Equal("Kept", Load(l_kept).Name);
+
+            // A group that the single delete refuses makes the whole delete an error.
+            Assert.Equal(EnActionResult.Error, TestHost.Exec(cGroups, "CallCenter.Group.Container.ActionIdDeleteMultiple", null, null, l_selection).Result);
         }
 
         [Fact]

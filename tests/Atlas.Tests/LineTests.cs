@@ -66,6 +66,8 @@ namespace CALBEREL.Atlas.Tests
             }
             var l_error = TestHost.Param<ATVisualParamObjectError>(cContainer, cNew, null, null);
             Assert.Equal("A line cannot be created because no PBX is configured.", l_error.Message);
+            var l_manager = (ATVisualActionManager)ConfigVisTelephonyServices.GetObject(cContainer);
+            Assert.Null(l_manager.GetAction(cNew).GetGenericParameter(null, null));
         }
 
         [Fact]
@@ -75,6 +77,9 @@ namespace CALBEREL.Atlas.Tests
             NewLine("C", "12", m_branch);
             Assert.Contains("result: Ok", TestHost.Shell($"exec {cContainer} LineContainer.ActionIdDeleteResources - - Objects={l_a},{l_b}"));
             Assert.Equal(new[] { "C", "Conferencing" }, Lines().Select(l => l.Name));
+
+            // A line that the single delete refuses is counted as a failure.
+            Assert.Contains("1 line(s) could not be deleted.", TestHost.Shell($"exec {cContainer} LineContainer.ActionIdDeleteResources - - Objects={l_a}"));
         }
 
         [Fact]

@@ -258,7 +258,7 @@ namespace CALBEREL.Atlas.Tests
         public void DownloadWholeDayOrNewestRedeemAndRemove()
         {
             ATGuid l_pbx = Pbx("Alpha");
-            LogFile(l_pbx, "PBX", s_day.AddHours(8), s_day.AddHours(9));
+            string l_log = Path.Combine(ATTAdmin.GetPBXLogFolder(l_pbx), LogFile(l_pbx, "PBX", s_day.AddHours(8), s_day.AddHours(9)));
             LogFile(l_pbx, "PBX", s_day.AddHours(10), s_day.AddHours(11));
             var l_param = new CFGPBXLogsDownloadLogfiles { GuidPBX = l_pbx, CreationDate = s_day, WholeDay = true, AddConfig = true, AddDialparams = true };
             l_param = Run(cPbx, "PBX.ActionIdLogsDownloadLogfiles", l_pbx.ToString(), l_param);
@@ -269,6 +269,9 @@ namespace CALBEREL.Atlas.Tests
 
             Run(cPbx, "PBX.ActionIdLogsRemoveDownloadedLogFilesFile", l_pbx.ToString(), new ATVisualParamString(l_param.DataPath));
             Assert.False(File.Exists(l_param.DataPath));
+            // Only downloads are removed, not a file elsewhere.
+            Run(cPbx, "PBX.ActionIdLogsRemoveDownloadedLogFilesFile", l_pbx.ToString(), new ATVisualParamString(l_log));
+            Assert.True(File.Exists(l_log));
 
             l_param = Run(cPbx, "PBX.ActionIdLogsDownloadLogfiles", l_pbx.ToString(), new CFGPBXLogsDownloadLogfiles { GuidPBX = l_pbx, CreationDate = s_day });
             Assert.Equal(new[] { "PBX_20240310_100000.log" }, Entries(l_param.DataPath));

@@ -108,6 +108,13 @@ namespace CALBEREL.Atlas.Tests
             Assert.Equal(ATTMXPUserState.ERROR_UNKNOWN_USER, State(l_result, 2));
             Assert.Equal(ResX.Ids_MXPUserState_UnknownUser, Info(l_result, 2));
             Assert.Equal(2, Mxp.QueryCertInfoByOwner(null, null, null).Count);
+
+            // The user name column is optional.
+            var l_plain = new CFGMobileControlConfigurationActionParam { MobilePBXGuid = m_pbx };
+            l_plain.Users.Tables[0].Columns.Remove("UserName");
+            l_plain.Users.Tables[0].Rows.Add(cLena);
+            Assert.Equal(EnActionResult.Ok, TestHost.Exec(cConfig, "MobileControlConfiguration.ActionIDActivateMXP", null, null, l_plain).Result);
+            Assert.Equal(ATTMXPUserState.OK, State(l_plain, 0));
         }
 
         [Fact]

@@ -589,10 +589,9 @@ namespace CALBEREL.Atlas.Visualization.Config.Telephony
             // drop out.
             foreach (DataRow row in a_param.Tables["ExtendedSettings"].Rows.Undeleted())
             {
-                // AddOrUpdate on a dictionary that was just cleared only ever takes the add path,
-                // so each key keeps the first value seen; a later row with the same key falls to
-                // the update delegate, which stores null in place of that value.
-                a_extentions.AddOrUpdate(row[4].ToString(), (a) => { return row[5].ToString(); }, (a, b) => { return null; });
+                // A later row with the same key falls to the update delegate, so a repeated key
+                // keeps the value of the last row.
+                a_extentions.AddOrUpdate(row[4].ToString(), (a) => { return row[5].ToString(); }, (a, b) => { return row[5].ToString(); });
             }
         }
         /// <summary>

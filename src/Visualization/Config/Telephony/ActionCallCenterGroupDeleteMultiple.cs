@@ -36,8 +36,10 @@ namespace CALBEREL.Atlas.Visualization.Config.Telephony
                 foreach (string guid in multiSelectPO.ObjectGuids)
                 {
                     // The string must match ActionCallCenterGroupDelete.ActionID. Any exception
-                    // stops the loop, leaving earlier groups already deleted.
-                    ActionManagerCallCenterGroup.Instance.ExecuteAction(null, guid, null, "CallCenter.Group.ActionIdDelete", null);
+                    // or error result stops the loop, leaving earlier groups already deleted.
+                    IATVisualActionResult result = ActionManagerCallCenterGroup.Instance.ExecuteAction(null, guid, null, "CallCenter.Group.ActionIdDelete", null);
+                    if (result.Result == ATVisualServices.EnActionResult.Error)
+                        return result;
                 }
             }
             catch (CALBEREL.Atlas.Security.ATSecurityException ex)

@@ -40,8 +40,8 @@ namespace CALBEREL.Atlas.Visualization.Config.Telephony
         public override IATVisualActionResult Execute(string a_containerID, string a_objectID, IATVisualParamObject a_param)
         {
             // The object ID from the caller is ignored; the diagnostic always targets the
-            // conferencing line's Guid.
-            return base.Execute(a_containerID, CALBEREL.Atlas.Config.Base.Telephony.ConferencingLine.Guid.ToString(), a_param);
+            // conferencing line's Guid, or the empty Guid as in GetParameter when there is none.
+            return base.Execute(a_containerID, (CALBEREL.Atlas.Config.Base.Telephony.ConferencingLine?.Guid ?? ATGuid.Empty).ToString(), a_param);
         }
 
         public override ATVisualActionInfo GetActionInfo(string a_objectID, string a_objectType, object a_objectInfo)

@@ -65,6 +65,7 @@ namespace CALBEREL.Atlas.Visualization.Config.Telephony
 				IATUserManager			userMgr						= CALBEREL.Atlas.Config.Base.User.UserManager;
 				ATGuid					fmcGatewayGuid				= new ATGuid(param.FMCGatewayGuid);
 
+				this.fmcGatewayName		= string.Empty;
 				try
 				{
 					// The gateway name is used only in audit text; a failed lookup is ignored and

@@ -58,7 +58,7 @@ namespace CALBEREL.Atlas.Visualization.Config.Telephony
 
             foreach (ATTVirtualLineObjectSerial vLine in vlineObjs)
 			{
-                if (vLine.ChildIndex == 0 && vLine.HasFlags(ATTVirtualLineFlags.AppSpecific1))
+                if (vLine.ChildIndex == 0 && vLine.HasFlags(ATTVirtualLineFlags.AppSpecific1) && !isVirtualLine)
 				{
 				    isHvdEnabled = true;
 				}

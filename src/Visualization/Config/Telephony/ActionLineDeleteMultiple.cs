@@ -51,9 +51,8 @@ namespace CALBEREL.Atlas.Visualization.Config.Telephony
                         // Runs "Line.ActionIDRemoveEntry" for each line, so every line gets the
                         // same checks and handling as a single delete.
                         l_result = ActionManagerLine.Instance.ExecuteAction(l_info.ParentID, l_info.ID, "Line.Object", "Line.ActionIDRemoveEntry", null);
-                        // Only a cancelled result or an exception counts as a failure; other
-                        // non-OK results are not counted.
-                        if (l_result.Result == EnActionResult.UserActionCanceled)
+                        // A cancelled or error result, or an exception, counts as a failure.
+                        if (l_result.Result == EnActionResult.UserActionCanceled || l_result.Result == EnActionResult.Error)
                         {
                             l_errors++;
                         }

@@ -60,9 +60,11 @@ namespace CALBEREL.Atlas.Visualization.Config.Telephony
 
         public override ATVisualParamGeneric GetGenericParameter(string a_containerID, string a_objectID)
         {
-            // Cast is valid only while GetParameter returns a line parameter; the no-PBX error
-            // object would throw here.
-            CFGLineParam l_cfgLine = (CFGLineParam) GetParameter(a_containerID, a_objectID);
+            // Without a PBX, GetParameter gives its error object and there is no generic
+            // parameter; the client gets the error from GetParameter.
+            CFGLineParam l_cfgLine = GetParameter(a_containerID, a_objectID) as CFGLineParam;
+            if (l_cfgLine == null)
+                return null;
             return ParamObjectFactory.CreateGenericParm(a_containerID, l_cfgLine);
         }
 

@@ -331,15 +331,17 @@ namespace CALBEREL.Atlas.Visualization.Config.Telephony
             if (dataRow != null && dataRow.Table.Columns.Contains("UserStateInfo"))
             {
                 string stateInfo = string.Empty;
+                // The user name column is optional; without it the log entries name no user.
+                object userName = dataRow.Table.Columns.Contains("UserName") ? dataRow["UserName"] : string.Empty;
 
                 if (this is ActionMobileControlConfigurationActivateMXP)
                 {
                     if (((int)mxpUserState & 1) == 1)
                     {
                         stateInfo = GetUserStateInfoValid(param, mxpUserState);
-                        // This reads dataRow["UserName"], so SetUserName must run before this
+                        // userName is read from the row, so SetUserName must run before this
                         // method or the log uses the old value.
-                        ATVisualActionLogging.Log(ActionID, admin, ResX.Ids_ActionMobileControlConfiguration_ActivateMXP(dataRow["UserName"], mobilePBXName), ResX.Ids_OrgRootContainerDisplayText + " > " + CALBEREL.Atlas.Config.Base.User.UserManager.UserGetConfigGroupPath(atUserSerial.ObjectGuid), null, roleSuperAdmin);
+                        ATVisualActionLogging.Log(ActionID, admin, ResX.Ids_ActionMobileControlConfiguration_ActivateMXP(userName, mobilePBXName), ResX.Ids_OrgRootContainerDisplayText + " > " + CALBEREL.Atlas.Config.Base.User.UserManager.UserGetConfigGroupPath(atUserSerial.ObjectGuid), null, roleSuperAdmin);
                         string tan = null;
                         if (tTMXPCertItem != null)
                         {
@@ -359,7 +361,7 @@ namespace CALBEREL.Atlas.Visualization.Config.Telephony
                     if (((int)mxpUserState & 1) == 1)
                     {
                         stateInfo = GetUserStateInfoValid(param, mxpUserState);
-                        ATVisualActionLogging.Log(ActionID, admin, ResX.Ids_ActionMobileControlConfiguration_ClearMXP(dataRow["UserName"]), ResX.Ids_OrgRootContainerDisplayText + " > " + CALBEREL.Atlas.Config.Base.User.UserManager.UserGetConfigGroupPath(atUserSerial.ObjectGuid), null, roleSuperAdmin);
+                        ATVisualActionLogging.Log(ActionID, admin, ResX.Ids_ActionMobileControlConfiguration_ClearMXP(userName), ResX.Ids_OrgRootContainerDisplayText + " > " + CALBEREL.Atlas.Config.Base.User.UserManager.UserGetConfigGroupPath(atUserSerial.ObjectGuid), null, roleSuperAdmin);
                     }
                     else
                         stateInfo = ResX.Ids_MXPUserState_UnknownError;
@@ -378,7 +380,7 @@ namespace CALBEREL.Atlas.Visualization.Config.Telephony
                     if (((int)mxpUserState & 1) == 1)
                     {
                         stateInfo = GetUserStateInfoValid(param, mxpUserState);
-                        ATVisualActionLogging.Log(ActionID, admin, ResX.Ids_ActionMobileControlConfiguration_ResetMXPClients(dataRow["UserName"]), ResX.Ids_OrgRootContainerDisplayText + " > " + CALBEREL.Atlas.Config.Base.User.UserManager.UserGetConfigGroupPath(atUserSerial.ObjectGuid), null, roleSuperAdmin);
+                        ATVisualActionLogging.Log(ActionID, admin, ResX.Ids_ActionMobileControlConfiguration_ResetMXPClients(userName), ResX.Ids_OrgRootContainerDisplayText + " > " + CALBEREL.Atlas.Config.Base.User.UserManager.UserGetConfigGroupPath(atUserSerial.ObjectGuid), null, roleSuperAdmin);
                     }
                     else
                         stateInfo = ResX.Ids_MXPUserState_UnknownError;

@@ -29,9 +29,12 @@ namespace CALBEREL.Atlas.Visualization.Config.Telephony
     {
       try
       {        
-        if (a_param is ATVisualParamString file && File.Exists(file.Value))
+        // Only a PBX log download is removed: a PBXLogs_ file directly in the temp folder, where
+        // ATTAdmin.DownloadPBXLog writes it.
+        string path = a_param is ATVisualParamString file && !string.IsNullOrEmpty(file.Value) ? Path.GetFullPath(file.Value) : null;
+        if (path != null && Path.GetDirectoryName(path) == Path.GetDirectoryName(Path.GetTempPath()) && Path.GetFileName(path).StartsWith("PBXLogs_", StringComparison.Ordinal) && File.Exists(path))
         {
-          File.Delete(file.Value);
+          File.Delete(path);
         }
       }
       catch (ATSecurityException secEx)

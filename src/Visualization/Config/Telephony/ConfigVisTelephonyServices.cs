@@ -1077,6 +1077,7 @@ namespace CALBEREL.Atlas.Visualization.Config.Telephony
                 if (m_telConfigManager == null ||
                     m_telConfigManager.ConfigManager == null)
                 {
+                    m_telConfigManager = null;
                     throw new ATModuleNotFoundException(ResX.Ids_Ex_noTelephonyConfigManagerObj("Telephony"));
                 }
                 m_telConfigManager.OnConfigChange += new ATTOnConfigChangeEventHandler(TelConfigManager_OnConfigChange);
@@ -1566,14 +1567,16 @@ namespace CALBEREL.Atlas.Visualization.Config.Telephony
             {
                 ArrayList objectSerial = telConfigManager.DialParamManager.Query(ATTDialParamQueryParam.All, "");
 
-                // A new table is swapped in instead of being cleared, so readers never see a
-                // half-emptied table. It is an unsynchronized Hashtable, unlike the initial one.
-                ConfigVisTelephonyServices.m_dialParamNameLookup = new Hashtable();
+                // A new table is filled and then swapped in instead of being cleared, so readers
+                // never see a half-filled table. It is an unsynchronized Hashtable, unlike the
+                // initial one.
+                Hashtable dialParamNameLookup = new Hashtable();
 
                 foreach (ATTDialParamObjectSerial dialParam in objectSerial)
                 {
-                    ConfigVisTelephonyServices.m_dialParamNameLookup.Add(dialParam.Guid, dialParam.Name);
+                    dialParamNameLookup.Add(dialParam.Guid, dialParam.Name);
                 }
+                ConfigVisTelephonyServices.m_dialParamNameLookup = dialParamNameLookup;
             }
         }
 
@@ -1624,7 +1627,7 @@ namespace CALBEREL.Atlas.Visualization.Config.Telephony
                         tApiDeviceList.Add(new ATGuid(obj.ID));
                     }
                 }
-                ATTAdmin objAdmin = new ATTAdmin(ATObjectFactory.Instance.ServerObjects);
+                using ATTAdmin objAdmin = new ATTAdmin(ATObjectFactory.Instance.ServerObjects);
                 objAdmin.ClearObjectWatch();
                 objAdmin.CreateObjectWatch(tApiDeviceList, ATTAdminObject.PBXLine, ATTAdminObjectWatch.State, ATTAdminObjectWatch.None);
                 objAdmin.UpdateWatchedObjects(tApiDeviceList);
@@ -1669,7 +1672,7 @@ namespace CALBEREL.Atlas.Visualization.Config.Telephony
                         tApiDeviceList.Add(new ATGuid(obj.ID));
                     }
                 }
-                ATTAdmin objAdmin = new ATTAdmin(ATObjectFactory.Instance.ServerObjects);
+                using ATTAdmin objAdmin = new ATTAdmin(ATObjectFactory.Instance.ServerObjects);
                 objAdmin.ClearObjectWatch();
                 objAdmin.CreateObjectWatch(tApiDeviceList, ATTAdminObject.PBX, ATTAdminObjectWatch.State, ATTAdminObjectWatch.None);
                 objAdmin.UpdateWatchedObjects(tApiDeviceList);
@@ -1722,10 +1725,9 @@ namespace CALBEREL.Atlas.Visualization.Config.Telephony
                     }
                 case ATTConfigObject.PBXLine:
                     {
-                        // New lines, or changes with an unknown reason, are re-queried one by one.
-                        // Removed lines are taken out of the cache. Other reasons leave the cached
-                        // address as it is.
-                        if (a_reason == ATTConfigChangeReason.New || a_reason == ATTConfigChangeReason.Unknown)
+                        // New or changed lines are re-queried one by one. Removed lines are taken
+                        // out of the cache.
+                        if (a_reason != ATTConfigChangeReason.Remove)
                             ConfigVisTelephonyServices.RefreshAdressLineLookUp(a_guid.ToString());
                         if (a_reason == ATTConfigChangeReason.Remove)
                         {
