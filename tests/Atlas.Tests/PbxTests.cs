@@ -109,7 +109,7 @@ namespace CALBEREL.Atlas.Tests
             l_param.HostIPAddress = "127.0.0.1";
             l_param.LineParameters.Tables["LineSettings"].Rows[0].Delete();
             Assert.Equal(EnActionResult.Ok, TestHost.Exec("ActionManager.TelConfig.PBXContainerFixnet", "PBX.ActionIdNew", "", cFixnetId, l_param).Result);
-            Assert.Single(Stored(Store.PBXManager.Query(ATTPBXQueryParam.All, null).Cast<ATTPBXObjectSerial>().Single(p => p.Name == "Office").Guid).PBXLineVarConfig);
+            Assert.Single(Store.PBXManager.Query(ATTPBXQueryParam.All, null).Cast<ATTPBXObjectSerial>().Single(p => p.Name == "Office").PBXLineVarConfig);
         }
 
         [Theory]
