@@ -19,6 +19,11 @@ namespace CALBEREL.Atlas.Telephony.Config
     public class ATTAdmin : IDisposable
     {
         private const string c_timeFormat = "yyyyMMdd_HHmmss";
+
+        /// <summary>
+        /// File name prefix of the PBX log downloads that DownloadPBXLog writes to the temp folder.
+        /// </summary>
+        public const string PBXLogDownloadPrefix = "PBXLogs_";
         private readonly Dictionary<ATGuid, ATTAdminObject> m_watch = new Dictionary<ATGuid, ATTAdminObject>();
         private readonly Dictionary<ATGuid, ATTAdminObjectState> m_states = new Dictionary<ATGuid, ATTAdminObjectState>();
 
@@ -525,7 +530,7 @@ namespace CALBEREL.Atlas.Telephony.Config
             {
                 return null;
             }
-            string l_path = Path.Combine(Path.GetTempPath(), "PBXLogs_" + a_pbx + "_" + DateTime.Now.ToString(c_timeFormat, CultureInfo.InvariantCulture) + "_" + ATGuid.NewGuid().ToString().Substring(0, 8) + ".zip");
+            string l_path = Path.Combine(Path.GetTempPath(), PBXLogDownloadPrefix + a_pbx + "_" + DateTime.Now.ToString(c_timeFormat, CultureInfo.InvariantCulture) + "_" + ATGuid.NewGuid().ToString().Substring(0, 8) + ".zip");
             using (ZipArchive l_zip = ZipFile.Open(l_path, ZipArchiveMode.Create))
             {
                 foreach (Tuple<string, string, DateTime, DateTime> l_file in l_files)

@@ -1,6 +1,7 @@
 using System;
 using System.IO;
 using CALBEREL.Atlas.Config.Base;
+using CALBEREL.Atlas.Telephony.Config;
 using CALBEREL.Atlas.Security;
 using CALBEREL.Atlas.Visualization;
 
@@ -29,10 +30,10 @@ namespace CALBEREL.Atlas.Visualization.Config.Telephony
     {
       try
       {        
-        // Only a PBX log download is removed: a PBXLogs_ file directly in the temp folder, where
+        // Only a PBX log download is removed: a file of its prefix directly in the temp folder, where
         // ATTAdmin.DownloadPBXLog writes it.
         string path = a_param is ATVisualParamString file && !string.IsNullOrEmpty(file.Value) ? Path.GetFullPath(file.Value) : null;
-        if (path != null && Path.GetDirectoryName(path) == Path.GetDirectoryName(Path.GetTempPath()) && Path.GetFileName(path).StartsWith("PBXLogs_", StringComparison.Ordinal) && File.Exists(path))
+        if (path != null && Path.GetDirectoryName(path) == Path.GetDirectoryName(Path.GetTempPath()) && Path.GetFileName(path).StartsWith(ATTAdmin.PBXLogDownloadPrefix, StringComparison.Ordinal) && File.Exists(path))
         {
           File.Delete(path);
         }
