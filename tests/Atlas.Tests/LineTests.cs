@@ -12,7 +12,7 @@ using Xunit;
 namespace CALBEREL.Atlas.Tests
 {
     /// <summary>
-    /// Line jobs (issue 3): new, delete selected, delete all, properties, remove, diagnostic, usage, list.
+    /// Line jobs: new, delete selected, delete all, properties, remove, diagnostic, usage, list.
     /// </summary>
     public class LineTests
     {

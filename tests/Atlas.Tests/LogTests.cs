@@ -13,7 +13,7 @@ using Xunit;
 namespace CALBEREL.Atlas.Tests
 {
     /// <summary>
-    /// PBX and CTI log files, log settings and CTI line-name templates (issue 5).
+    /// PBX and CTI log files, log settings and CTI line-name templates.
     /// </summary>
     public class LogTests
     {

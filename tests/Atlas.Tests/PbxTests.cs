@@ -13,7 +13,7 @@ using Xunit;
 namespace CALBEREL.Atlas.Tests
 {
     /// <summary>
-    /// PBX jobs (issue 3): create in the three containers, properties and var-config wrappers, remove, dial param,
+    /// PBX jobs: create in the three containers, properties and var-config wrappers, remove, dial param,
     /// diagnostic, transactions, line creation from ranges, warnings, connectivity, extended settings info.
     /// </summary>
     public class PbxTests

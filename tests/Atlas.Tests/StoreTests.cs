@@ -7,7 +7,7 @@ using Xunit;
 namespace CALBEREL.Atlas.Tests
 {
     /// <summary>
-    /// The telephony store's query rules (all / by Guid / by type), copies and change events (issue 2).
+    /// The telephony store's query rules (all / by Guid / by type), copies and change events.
     /// </summary>
     public class StoreTests
     {
