@@ -76,8 +76,7 @@ namespace CALBEREL.Atlas
         /// </summary>
         public static bool IsValidGuid(string a_guid)
         {
-            Guid l_guid;
-            return a_guid != null && Guid.TryParse(a_guid, out l_guid);
+            return a_guid != null && Guid.TryParse(a_guid, out _);
         }
 
         /// <summary>

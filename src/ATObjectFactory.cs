@@ -34,8 +34,7 @@ namespace CALBEREL.Atlas
         {
             if (a_instance == null)
             {
-                object l_old;
-                m_objects.TryRemove(typeof(T), out l_old);
+                m_objects.TryRemove(typeof(T), out _);
             }
             else
             {

@@ -18,8 +18,7 @@ namespace CALBEREL.Atlas.Loader
             Tuple<string, string> l_key = Tuple.Create(a_module, a_name);
             if (a_object == null)
             {
-                object l_old;
-                s_objects.TryRemove(l_key, out l_old);
+                s_objects.TryRemove(l_key, out _);
             }
             else
             {

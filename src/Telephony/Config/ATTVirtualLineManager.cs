@@ -67,7 +67,7 @@ namespace CALBEREL.Atlas.Telephony.Config
                 {
                     lock (m_store.m_sync)
                     {
-                        l_results.Add(m_store.m_virtualLines.Remove(l_guid) ? (object)l_guid : new ATTConfigException("The virtual line " + l_guid + " does not exist."));
+                        l_results.Add(m_store.m_virtualLines.Remove(l_guid) ? l_guid : new ATTConfigException("The virtual line " + l_guid + " does not exist."));
                     }
                 }
             }
