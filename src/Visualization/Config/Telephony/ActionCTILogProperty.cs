@@ -35,11 +35,11 @@ namespace CALBEREL.Atlas.Visualization.Config.Telephony
                 ArrayList a_logModeOrder = new ArrayList();
                 Hashtable logModeList = pbxManager.PBXLogModeList(ref a_logModeOrder);
                 // The log folder from general settings is passed along with the PBX's own LogPath.
-                CFGCTILogParam visualParamObject = ParamObjectFactory.CreateCTILogParam(((ATTConfigObjectSerial) current).Name, ((ATTConfigObjectSerial) current).ModifyTimeStamp, (int) current.LogMode, current.LogPath, this.CreateLogModeList(logModeList, a_logModeOrder), configManager.GeneralSettingsManager.PBXLogFolder);
+                CFGCTILogParam visualParamObject = ParamObjectFactory.CreateCTILogParam(current.Name, current.ModifyTimeStamp, (int) current.LogMode, current.LogPath, this.CreateLogModeList(logModeList, a_logModeOrder), configManager.GeneralSettingsManager.PBXLogFolder);
                 visualParamObject.AddChangeListener();
-                return (IATVisualParamObject) visualParamObject;
+                return visualParamObject;
             }
-            throw new Exception(ResX.Ids_Ex_noObjectWithGUIDFound((object)a_objectID));
+            throw new Exception(ResX.Ids_Ex_noObjectWithGUIDFound(a_objectID));
         }
 
         /// <summary>
@@ -66,7 +66,7 @@ namespace CALBEREL.Atlas.Visualization.Config.Telephony
         {
             ATVisualActionInfo actionInfo = new ATVisualActionInfo(this.ActionID, this.DisplayName);
             actionInfo.AddProperty("DefaultAction", "true");
-            actionInfo.AddProperty("DisplayStyle", (object) ATVisualServices.EnDisplayStyle.EnEdit);
+            actionInfo.AddProperty("DisplayStyle", ATVisualServices.EnDisplayStyle.EnEdit);
             return actionInfo;
         }
 
@@ -95,19 +95,19 @@ namespace CALBEREL.Atlas.Visualization.Config.Telephony
                 }
                 else
                 {
-                    throw new Exception(ResX.Ids_Ex_noObjectWithGUIDFound((object)a_objectID));
+                    throw new Exception(ResX.Ids_Ex_noObjectWithGUIDFound(a_objectID));
                 }
             }
             catch (ATSecurityException ex)
             {
-                return (IATVisualActionResult) new ATVisualActionResultError((IATVisualParamObject) new ATVisualParamObjectError(ex.GetExceptionMessage()));
+                return new ATVisualActionResultError(new ATVisualParamObjectError(ex.GetExceptionMessage()));
             }
             catch (Exception ex)
             {
                 LogConfig.Generic.LOG_ERROR("ActionCTILogProperty.Execute", ex);
-                return (IATVisualActionResult) new ATVisualActionResultError((IATVisualParamObject) new ATVisualParamObjectError(ex.Message));
+                return new ATVisualActionResultError(new ATVisualParamObjectError(ex.Message));
             }
-            return (IATVisualActionResult) new ATVisualActionResultOk();
+            return new ATVisualActionResultOk();
         }
 
         public override string ActionID

@@ -60,35 +60,35 @@ namespace CALBEREL.Atlas.Visualization.Config.Telephony
             {
                 CFGNetworkSettings networkSettings = a_param as CFGNetworkSettings;
                 if (networkSettings == null)
-                    return (IATVisualActionResult)new ATVisualActionResultError((IATVisualParamObject)new ATVisualParamObjectError(ResX.Ids_ErrActionWrongObjectType));
+                    return new ATVisualActionResultError(new ATVisualParamObjectError(ResX.Ids_ErrActionWrongObjectType));
                 if (networkSettings.ActionType == NetworkSettingsActionType.NatTypeTest)
                 {
                     this.ExecuteNatTypeTest(networkSettings);
-                    return (IATVisualActionResult)new ATVisualActionResultOk((IATVisualParamObject)networkSettings);
+                    return new ATVisualActionResultOk(networkSettings);
                 }
                 if (networkSettings.ActionType == NetworkSettingsActionType.GetExternalXccIP)
                     return this.GetExternalXccIp(networkSettings);
                 // Public-IP get/set actions are accepted here but do nothing; they return Ok
                 // without touching param.
                 if (networkSettings.ActionType == NetworkSettingsActionType.SetXccPublicIp || networkSettings.ActionType == NetworkSettingsActionType.GetXccPublicIp)
-                    return (IATVisualActionResult)new ATVisualActionResultOk();
+                    return new ATVisualActionResultOk();
                 // Only entries whose HasChanged() is true are written; STUN entries are saved
                 // before TURN entries, and the first failure aborts the rest, leaving earlier
                 // saves in place.
-                foreach (CFGStunTurnServer server in networkSettings.StunServers.Where<CFGStunTurnServer>((Func<CFGStunTurnServer, bool>)(x => ((ATVisualParamObject)x).HasChanged())))
+                foreach (CFGStunTurnServer server in networkSettings.StunServers.Where<CFGStunTurnServer>(x => x.HasChanged()))
                     this.SaveStunTurnServer(server);
-                foreach (CFGStunTurnServer server in networkSettings.TurnServers.Where<CFGStunTurnServer>((Func<CFGStunTurnServer, bool>)(x => ((ATVisualParamObject)x).HasChanged())))
+                foreach (CFGStunTurnServer server in networkSettings.TurnServers.Where<CFGStunTurnServer>(x => x.HasChanged()))
                     this.SaveStunTurnServer(server);
             }
             catch (ATSecurityException ex)
             {
-                return (IATVisualActionResult)new ATVisualActionResultError((IATVisualParamObject)new ATVisualParamObjectError(ex.GetExceptionMessage()));
+                return new ATVisualActionResultError(new ATVisualParamObjectError(ex.GetExceptionMessage()));
             }
             catch (Exception ex)
             {
-                return (IATVisualActionResult)new ATVisualActionResultError((IATVisualParamObject)new ATVisualParamObjectError(ex.Message));
+                return new ATVisualActionResultError(new ATVisualParamObjectError(ex.Message));
             }
-            return (IATVisualActionResult)new ATVisualActionResultOk();
+            return new ATVisualActionResultOk();
         }
 
         private void SaveStunTurnServer(CFGStunTurnServer a_cfgStunTurnServer)
@@ -152,7 +152,7 @@ namespace CALBEREL.Atlas.Visualization.Config.Telephony
                     // First try the value as typed, which succeeds if the user already entered a
                     // stun: or stuns: scheme; e.g. "stuns:host" with port 5349 gives
                     // "stuns:host:5349".
-                    Tuple<bool, ATUri> tuple1 = ATUri.TryParse(string.Format("{0}:{1}", (object)a_cfgStunTurnServer.Uri, (object)a_cfgStunTurnServer.Port), false, new ATUri.UriKind[2]
+                    Tuple<bool, ATUri> tuple1 = ATUri.TryParse(string.Format("{0}:{1}", a_cfgStunTurnServer.Uri, a_cfgStunTurnServer.Port), false, new ATUri.UriKind[2]
                     {
              ATUri.UriKind.StunUri,
              ATUri.UriKind.StunsUri
@@ -160,7 +160,7 @@ namespace CALBEREL.Atlas.Visualization.Config.Telephony
                     // A bare host has no scheme, so "stun:" is prefixed as the fallback; only the
                     // plain scheme is accepted here.
                     if (!tuple1.Item1)
-                        tuple1 = ATUri.TryParse(string.Format("stun:{0}:{1}", (object)a_cfgStunTurnServer.Uri, (object)a_cfgStunTurnServer.Port), false, new ATUri.UriKind[1]
+                        tuple1 = ATUri.TryParse(string.Format("stun:{0}:{1}", a_cfgStunTurnServer.Uri, a_cfgStunTurnServer.Port), false, new ATUri.UriKind[1]
                         {
                ATUri.UriKind.StunUri
                         });
@@ -169,14 +169,14 @@ namespace CALBEREL.Atlas.Visualization.Config.Telephony
                     atSettings.Uri = tuple1.Item2.Uri;
                     return atSettings;
                 case StunTurnType.Turn:
-                    Tuple<bool, ATUri> tuple2 = ATUri.TryParse(string.Format("{0}:{1}", (object)a_cfgStunTurnServer.Uri, (object)a_cfgStunTurnServer.Port), false, new ATUri.UriKind[2]
+                    Tuple<bool, ATUri> tuple2 = ATUri.TryParse(string.Format("{0}:{1}", a_cfgStunTurnServer.Uri, a_cfgStunTurnServer.Port), false, new ATUri.UriKind[2]
                     {
              ATUri.UriKind.TurnUri,
              ATUri.UriKind.TurnsUri
                     });
                     // Like STUN, a bare TURN host falls back to the plain "turn:" scheme.
                     if (!tuple2.Item1)
-                        tuple2 = ATUri.TryParse(string.Format("turn:{0}:{1}", (object)a_cfgStunTurnServer.Uri, (object)a_cfgStunTurnServer.Port), false, new ATUri.UriKind[1]
+                        tuple2 = ATUri.TryParse(string.Format("turn:{0}:{1}", a_cfgStunTurnServer.Uri, a_cfgStunTurnServer.Port), false, new ATUri.UriKind[1]
                         {
                ATUri.UriKind.TurnUri
                         });
@@ -321,7 +321,7 @@ namespace CALBEREL.Atlas.Visualization.Config.Telephony
             // back to ATGuid.Empty.
             foreach (ATTPBXObjectSerial atPbxObjectSerial in pbxManager.Query(ATTPBXQueryParam.ByType, ATTPBXType.XPCC.ToString()))
                 return ParamObjectFactory.CreatePBXParam(atPbxObjectSerial);
-            return (CFGPBXParam)null;
+            return null;
         }
 
         private void ExecuteNatTypeTest(CFGNetworkSettings param)
@@ -359,7 +359,7 @@ namespace CALBEREL.Atlas.Visualization.Config.Telephony
                 if (new ATTAdmin(ATObjectFactory.Instance.ServerObjects).XccGetExternalIP(this.GetXccGuid(), ATTAdminAction.None, TimeSpan.FromSeconds(20.0), str, out objectState, out ipAddress) == ATTAdminActionState.Success)
                 {
                     param.ExternalXccIP = ipAddress;
-                    return (IATVisualActionResult)new ATVisualActionResultOk((IATVisualParamObject)param);
+                    return new ATVisualActionResultOk(param);
                 }
                 string a_text = "Could not get external XCC IP-Adress by STUN Server " + str + ". State: " + (objectState?.StateDescription ?? "NULL");
                 LogConfig.Generic.LOG_ERROR(ATLogEventType.DebugError, "ActionNetworkSettings.Execute.GetExternalXccIp", a_text);
@@ -368,15 +368,15 @@ namespace CALBEREL.Atlas.Visualization.Config.Telephony
                 // On a non-exception failure ActionResult is cleared; only the exception path
                 // fills it with the message.
                 param.ActionResult = string.Empty;
-                return (IATVisualActionResult)new ATVisualActionResultError((IATVisualParamObject)param);
+                return new ATVisualActionResultError(param);
             }
             catch (Exception ex)
             {
-                string str1 = string.Format("Exception occured while getting external XCC IP-Adress from STUN server {0}." + "\r\nMessage: {1}" + "\r\n\r\nDetails: {2}", (object)str, (object)ex.Message, (object)ex);
+                string str1 = string.Format("Exception occured while getting external XCC IP-Adress from STUN server {0}." + "\r\nMessage: {1}" + "\r\n\r\nDetails: {2}", str, ex.Message, ex);
                 LogConfig.Generic.LOG_ERROR(ATLogEventType.DebugError, "ActionNetworkSettings.Execute.GetExternalXccIp", str1);
                 param.ExternalXccIP = IPAddress.None;
                 param.ActionResult = str1;
-                return (IATVisualActionResult)new ATVisualActionResultError((IATVisualParamObject)param);
+                return new ATVisualActionResultError(param);
             }
         }
     }
