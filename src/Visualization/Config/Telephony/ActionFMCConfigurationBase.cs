@@ -70,10 +70,10 @@ namespace CALBEREL.Atlas.Visualization.Config.Telephony
 				{
 					// The gateway name is used only in audit text; a failed lookup is ignored and
 					// leaves the name empty.
-					ArrayList arrayList = ConfigVisTelephonyServices.GetTelephonyConfigManager().PBXManager.Query(ATTPBXQueryParam.ConfigObjectProperties, param.FMCGatewayGuid);
-					if (arrayList != null && arrayList.Count > 0)
+					ArrayList pbxList = ConfigVisTelephonyServices.GetTelephonyConfigManager().PBXManager.Query(ATTPBXQueryParam.ConfigObjectProperties, param.FMCGatewayGuid);
+					if (pbxList != null && pbxList.Count > 0)
 					{
-						this.fmcGatewayName = ((ATTPBXObjectSerial)arrayList[0]).Name;
+						this.fmcGatewayName = ((ATTPBXObjectSerial)pbxList[0]).Name;
 					}
 				}
 				catch

@@ -163,41 +163,41 @@ namespace CALBEREL.Atlas.Visualization.Config.Telephony
         /// </summary>
         private string GetUserStateInfoError(CFGMobileControlConfigurationActionParam param, ATTMXPUserState mxpUserState)
         {
-            string str = string.Empty;
+            string userStateInfo = string.Empty;
             // Each test masks a single bit, so a state can report several errors at once.
             if (((int)mxpUserState & 4194304) == 4194304)
             {
-                str += (str.Equals(string.Empty) ? string.Empty : "\n") + ResX.Ids_MXPUserState_MobileNumberDifferent;
+                userStateInfo += (userStateInfo.Equals(string.Empty) ? string.Empty : "\n") + ResX.Ids_MXPUserState_MobileNumberDifferent;
             }
             if (((int)mxpUserState & 1048576) == 1048576)
             {
-                str += (str.Equals(string.Empty) ? string.Empty : "\n") + ResX.Ids_MXPUserState_MobileNumberInvalid;
+                userStateInfo += (userStateInfo.Equals(string.Empty) ? string.Empty : "\n") + ResX.Ids_MXPUserState_MobileNumberInvalid;
             }
             if (((int)mxpUserState & 2097152) == 2097152)
             {
-                str += (str.Equals(string.Empty) ? string.Empty : "\n") + ResX.Ids_MXPUserState_MobileNumberUsed;
+                userStateInfo += (userStateInfo.Equals(string.Empty) ? string.Empty : "\n") + ResX.Ids_MXPUserState_MobileNumberUsed;
             }
             if (((int)mxpUserState & 33554432) == 33554432)
             {
-                str += (str.Equals(string.Empty) ? string.Empty : "\n") + ResX.Ids_MXPUserState_NoAtlasLogin;
+                userStateInfo += (userStateInfo.Equals(string.Empty) ? string.Empty : "\n") + ResX.Ids_MXPUserState_NoAtlasLogin;
             }
             if (((int)mxpUserState & 67108864) == 67108864)
             {
-                str += (str.Equals(string.Empty) ? string.Empty : "\n") + ResX.Ids_MXPUserState_NoEMail;
+                userStateInfo += (userStateInfo.Equals(string.Empty) ? string.Empty : "\n") + ResX.Ids_MXPUserState_NoEMail;
             }
             if (((int)mxpUserState & 16777216) == 16777216)
             {
-                str += (str.Equals(string.Empty) ? string.Empty : "\n") + ResX.Ids_MXPUserState_NoLicense;
+                userStateInfo += (userStateInfo.Equals(string.Empty) ? string.Empty : "\n") + ResX.Ids_MXPUserState_NoLicense;
             }
             if (((int)mxpUserState & 268435456) == 268435456)
             {
-                str += (str.Equals(string.Empty) ? string.Empty : "\n") + ResX.Ids_MXPUserState_UnknownError;
+                userStateInfo += (userStateInfo.Equals(string.Empty) ? string.Empty : "\n") + ResX.Ids_MXPUserState_UnknownError;
             }
             if (((int)mxpUserState & 536870912) == 536870912)
             {
-                str += (str.Equals(string.Empty) ? string.Empty : "\n") + ResX.Ids_MXPUserState_UnknownUser;
+                userStateInfo += (userStateInfo.Equals(string.Empty) ? string.Empty : "\n") + ResX.Ids_MXPUserState_UnknownUser;
             }
-            return str;
+            return userStateInfo;
         }
 
         /// <summary>

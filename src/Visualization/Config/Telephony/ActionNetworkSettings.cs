@@ -152,37 +152,37 @@ namespace CALBEREL.Atlas.Visualization.Config.Telephony
                     // First try the value as typed, which succeeds if the user already entered a
                     // stun: or stuns: scheme; e.g. "stuns:host" with port 5349 gives
                     // "stuns:host:5349".
-                    Tuple<bool, ATUri> tuple1 = ATUri.TryParse(string.Format("{0}:{1}", a_cfgStunTurnServer.Uri, a_cfgStunTurnServer.Port), false, new ATUri.UriKind[2]
+                    Tuple<bool, ATUri> stunUri = ATUri.TryParse(string.Format("{0}:{1}", a_cfgStunTurnServer.Uri, a_cfgStunTurnServer.Port), false, new ATUri.UriKind[2]
                     {
              ATUri.UriKind.StunUri,
              ATUri.UriKind.StunsUri
                     });
                     // A bare host has no scheme, so "stun:" is prefixed as the fallback; only the
                     // plain scheme is accepted here.
-                    if (!tuple1.Item1)
-                        tuple1 = ATUri.TryParse(string.Format("stun:{0}:{1}", a_cfgStunTurnServer.Uri, a_cfgStunTurnServer.Port), false, new ATUri.UriKind[1]
+                    if (!stunUri.Item1)
+                        stunUri = ATUri.TryParse(string.Format("stun:{0}:{1}", a_cfgStunTurnServer.Uri, a_cfgStunTurnServer.Port), false, new ATUri.UriKind[1]
                         {
                ATUri.UriKind.StunUri
                         });
-                    if (!tuple1.Item1)
+                    if (!stunUri.Item1)
                         throw new Exception(ResX.Ids_ErrActionWrongObjectType);
-                    atSettings.Uri = tuple1.Item2.Uri;
+                    atSettings.Uri = stunUri.Item2.Uri;
                     return atSettings;
                 case StunTurnType.Turn:
-                    Tuple<bool, ATUri> tuple2 = ATUri.TryParse(string.Format("{0}:{1}", a_cfgStunTurnServer.Uri, a_cfgStunTurnServer.Port), false, new ATUri.UriKind[2]
+                    Tuple<bool, ATUri> turnUri = ATUri.TryParse(string.Format("{0}:{1}", a_cfgStunTurnServer.Uri, a_cfgStunTurnServer.Port), false, new ATUri.UriKind[2]
                     {
              ATUri.UriKind.TurnUri,
              ATUri.UriKind.TurnsUri
                     });
                     // Like STUN, a bare TURN host falls back to the plain "turn:" scheme.
-                    if (!tuple2.Item1)
-                        tuple2 = ATUri.TryParse(string.Format("turn:{0}:{1}", a_cfgStunTurnServer.Uri, a_cfgStunTurnServer.Port), false, new ATUri.UriKind[1]
+                    if (!turnUri.Item1)
+                        turnUri = ATUri.TryParse(string.Format("turn:{0}:{1}", a_cfgStunTurnServer.Uri, a_cfgStunTurnServer.Port), false, new ATUri.UriKind[1]
                         {
                ATUri.UriKind.TurnUri
                         });
-                    if (!tuple2.Item1)
+                    if (!turnUri.Item1)
                         throw new Exception(ResX.Ids_ErrActionWrongObjectType);
-                    atSettings.Uri = tuple2.Item2.Uri;
+                    atSettings.Uri = turnUri.Item2.Uri;
                     return atSettings;
                 // Provider relays reuse UserName/Password to carry Ident and SecretToken,
                 // overwriting the values set in the initializer above.
@@ -350,18 +350,18 @@ namespace CALBEREL.Atlas.Visualization.Config.Telephony
         {
             // The port is appended only when it differs from DefaultStunPort, e.g. "host" at the
             // default port but "host:5349" otherwise.
-            string str = param.NatTypeTestStunServerUrl + (param.NatTypeTestStunServerPort == ActionNetworkSettings.DefaultStunPort ? string.Empty : ":" + param.NatTypeTestStunServerPort);
+            string stunServer = param.NatTypeTestStunServerUrl + (param.NatTypeTestStunServerPort == ActionNetworkSettings.DefaultStunPort ? string.Empty : ":" + param.NatTypeTestStunServerPort);
             try
             {
                 ATTAdminObjectState objectState;
                 IPAddress ipAddress;
                 // Waits up to 20 seconds for the switch to report its external address.
-                if (new ATTAdmin(ATObjectFactory.Instance.ServerObjects).XccGetExternalIP(this.GetXccGuid(), ATTAdminAction.None, TimeSpan.FromSeconds(20.0), str, out objectState, out ipAddress) == ATTAdminActionState.Success)
+                if (new ATTAdmin(ATObjectFactory.Instance.ServerObjects).XccGetExternalIP(this.GetXccGuid(), ATTAdminAction.None, TimeSpan.FromSeconds(20.0), stunServer, out objectState, out ipAddress) == ATTAdminActionState.Success)
                 {
                     param.ExternalXccIP = ipAddress;
                     return new ATVisualActionResultOk(param);
                 }
-                string a_text = "Could not get external XCC IP-Adress by STUN Server " + str + ". State: " + (objectState?.StateDescription ?? "NULL");
+                string a_text = "Could not get external XCC IP-Adress by STUN Server " + stunServer + ". State: " + (objectState?.StateDescription ?? "NULL");
                 LogConfig.Generic.LOG_ERROR(ATLogEventType.DebugError, "ActionNetworkSettings.Execute.GetExternalXccIp", a_text);
                 // IPAddress.None marks "no address" for the caller on both failure paths.
                 param.ExternalXccIP = IPAddress.None;
@@ -372,10 +372,10 @@ namespace CALBEREL.Atlas.Visualization.Config.Telephony
             }
             catch (Exception ex)
             {
-                string str1 = string.Format("Exception occured while getting external XCC IP-Adress from STUN server {0}." + "\r\nMessage: {1}" + "\r\n\r\nDetails: {2}", str, ex.Message, ex);
-                LogConfig.Generic.LOG_ERROR(ATLogEventType.DebugError, "ActionNetworkSettings.Execute.GetExternalXccIp", str1);
+                string errorText = string.Format("Exception occured while getting external XCC IP-Adress from STUN server {0}." + "\r\nMessage: {1}" + "\r\n\r\nDetails: {2}", stunServer, ex.Message, ex);
+                LogConfig.Generic.LOG_ERROR(ATLogEventType.DebugError, "ActionNetworkSettings.Execute.GetExternalXccIp", errorText);
                 param.ExternalXccIP = IPAddress.None;
-                param.ActionResult = str1;
+                param.ActionResult = errorText;
                 return new ATVisualActionResultError(param);
             }
         }
