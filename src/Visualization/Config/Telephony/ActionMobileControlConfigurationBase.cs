@@ -165,23 +165,23 @@ namespace CALBEREL.Atlas.Visualization.Config.Telephony
         {
             string userStateInfo = string.Empty;
             // Each test masks a single bit, so a state can report several errors at once.
-            if (((int)mxpUserState & 4194304) == 4194304)
+            if ((mxpUserState & ATTMXPUserState.ERROR_MOBILE_NUMBER_DIFFERENT) == ATTMXPUserState.ERROR_MOBILE_NUMBER_DIFFERENT)
             {
                 userStateInfo += (userStateInfo.Equals(string.Empty) ? string.Empty : "\n") + ResX.Ids_MXPUserState_MobileNumberDifferent;
             }
-            if (((int)mxpUserState & 1048576) == 1048576)
+            if ((mxpUserState & ATTMXPUserState.ERROR_MOBILE_NUMBER_INVALID) == ATTMXPUserState.ERROR_MOBILE_NUMBER_INVALID)
             {
                 userStateInfo += (userStateInfo.Equals(string.Empty) ? string.Empty : "\n") + ResX.Ids_MXPUserState_MobileNumberInvalid;
             }
-            if (((int)mxpUserState & 2097152) == 2097152)
+            if ((mxpUserState & ATTMXPUserState.ERROR_MOBILE_NUMBER_USED) == ATTMXPUserState.ERROR_MOBILE_NUMBER_USED)
             {
                 userStateInfo += (userStateInfo.Equals(string.Empty) ? string.Empty : "\n") + ResX.Ids_MXPUserState_MobileNumberUsed;
             }
-            if (((int)mxpUserState & 33554432) == 33554432)
+            if ((mxpUserState & ATTMXPUserState.ERROR_NO_LOGIN) == ATTMXPUserState.ERROR_NO_LOGIN)
             {
                 userStateInfo += (userStateInfo.Equals(string.Empty) ? string.Empty : "\n") + ResX.Ids_MXPUserState_NoAtlasLogin;
             }
-            if (((int)mxpUserState & 67108864) == 67108864)
+            if ((mxpUserState & ATTMXPUserState.ERROR_NO_EMAIL) == ATTMXPUserState.ERROR_NO_EMAIL)
             {
                 userStateInfo += (userStateInfo.Equals(string.Empty) ? string.Empty : "\n") + ResX.Ids_MXPUserState_NoEMail;
             }
@@ -189,11 +189,11 @@ namespace CALBEREL.Atlas.Visualization.Config.Telephony
             {
                 userStateInfo += (userStateInfo.Equals(string.Empty) ? string.Empty : "\n") + ResX.Ids_MXPUserState_NoLicense;
             }
-            if (((int)mxpUserState & 268435456) == 268435456)
+            if ((mxpUserState & ATTMXPUserState.ERROR_UNKNOWN) == ATTMXPUserState.ERROR_UNKNOWN)
             {
                 userStateInfo += (userStateInfo.Equals(string.Empty) ? string.Empty : "\n") + ResX.Ids_MXPUserState_UnknownError;
             }
-            if (((int)mxpUserState & 536870912) == 536870912)
+            if ((mxpUserState & ATTMXPUserState.ERROR_UNKNOWN_USER) == ATTMXPUserState.ERROR_UNKNOWN_USER)
             {
                 userStateInfo += (userStateInfo.Equals(string.Empty) ? string.Empty : "\n") + ResX.Ids_MXPUserState_UnknownUser;
             }
